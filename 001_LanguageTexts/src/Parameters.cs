@@ -83,7 +83,7 @@ namespace LanguageTexts
         public static string currentLanguageFile = "";
 
         public static DataTable LanguagesTable = new DataTable("Languages");
-        public static TextBox Y = new TextBox();
+        public static TextBox Y;
         public static List<Languages> LanguageFiles = new List<Languages>();
 
         /// <summary>

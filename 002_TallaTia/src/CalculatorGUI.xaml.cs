@@ -10,42 +10,6 @@ namespace TallaTia
 {
     public partial class MainWindow : Window
     {
-        private int thisFileNumber = 0;
-        private bool writeFileForSave = false;
-        internal MenuItem angreToolStripMenuItem;
-        internal TextBox textBox_Current_Balance;
-        internal TextBox textBox_Instalment_on_loan;
-        internal TextBox textBox_Nominel_Interest_Rate;
-        internal TextBox textBox_Year_Repayment;
-        internal TextBox textBox_Months_Repayment;
-        internal TextBox textBox_New_Nominal_Interest_Rate;
-        internal ComboBox comboBox_Status_if_loan_is_running;
-        internal TextBox textBox_new_nominal_interest_rate_for_existing_loan;
-        internal TextBox textBox_Future_change_new_instalment;
-        internal DatePicker dateTimePicker_Disbursement_date;
-        internal DatePicker dateTimePicker_First_duedate;
-        internal TextBox textBox_Arrangement_Fee;
-        internal ComboBox comboBox_StartFee_To_Be_added_or_Subtracted;
-        internal TextBox textBox_Instalment_Fee;
-        internal TextBox textBox_InstalmenmtFreePeriods;
-        internal ComboBox comboBox_Repayment_Each;
-        internal ComboBox comboBox_Number_of_capitalization_each_year;
-        internal ComboBox comboBox_Loan_Type;
-        internal ComboBox comboBox_InterestRateMethod;
-        internal ComboBox comboBox_ValidationMethod;
-        internal ComboBox Combobox_avr_rte_dagl;
-        internal ComboBox combobox_avr_rte_ved_cap;
-        internal ComboBox comboBox_persent_last_instalment;
-        internal TextBox textBox_recalculated_instalment_on_existing_loan;
-        internal TextBox textBox_date_for_new_interest_rate_on_existing_loan;
-        internal TextBox textBox_Future_change_instalment_change_percent;
-        internal TextBox textBox_New_Instalment_Date;
-        internal TextBox textBox_New_Interest_Rate_From;
-        internal TextBlock statBarText;
-        internal ProgressBar StatusBarProgressBar;
-        public Loan currentLoan = new Loan();
-        public static string programName;
-
         /// <summary>
         /// Copies the loaded out_ values into currentLoan and onto the form for a loan read from
         /// file. Any exception is logged and the remaining fields after the failing step stay as

@@ -33,7 +33,7 @@ namespace TallaTia
                 if (TallaTiaParameters.languageFound == true)
                 {
 
-                    String strcaltype = @currentLoan.loanCalculated;
+                    String strcaltype = @currentLoan.loanCalculated.ToString();
 
 
                     buttonCalculateGeneral.Content = TallaTiaParameters.LongTextArray[408].ToString();

@@ -1,15 +1,7 @@
 using System.Windows;
 using System.Windows.Forms;
-using static TallaTia.DataTypes;
-using static TallaTia.InterformSettings;
-using static TallaTia.DynamicGridLayout;
-using static TallaTia.ComboboxData;
-using static TallaTia.RepaymentPlan;
-using static TallaTia.ErrorHandling;
-using static TallaTia.DatabaseDetailsListHandler;
 
 using System.IO;
-using static TallaTia.LoanDetailsReport;
 using TallaTia;
 
 namespace TallaTia

@@ -23,7 +23,6 @@ namespace TallaTia
         int CurrentProductNumber;
         bool formatCurrentBalance = true;
         String sfil = "";
-        public static string programName;
       
         int thisFileNumber;
         bool isToolbarVisible = true;
@@ -75,6 +74,7 @@ namespace TallaTia
                 TallaTiaParameters.getApplicationparameters();
                 Log.applogg(1, programName, "MainWindow()","StartUp".ToString());
                 InitializeComponent();
+                HookUpLayoutEvents();
                 setApplicationFont();
 
                 // The animation runs from 30 to 39 and back. Its 1.5 s duration at SpeedRatio 2

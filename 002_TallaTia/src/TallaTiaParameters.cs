@@ -31,7 +31,7 @@ namespace TallaTia
         public static DataRow  newLanguagesRow;
         public static List<LoanParameters> LoanParametersList = new List<LoanParameters>();
 
-        public static TextBox textBoxFont = new TextBox();
+        public static TextBox textBoxFont;
         public static LoanParameters currentParameters = new LoanParameters();
         public static List<LanguageTexts> languageTextList = new List<LanguageTexts>();
         public static int currentNumberOfStartups                               = 0;

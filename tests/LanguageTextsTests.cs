@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Xml.Serialization;
 using LanguageTexts;
 using Xunit;
@@ -37,6 +38,48 @@ namespace Tests
             Assert.Equal("Notat", Parameters.NoteTextArray[5]);
             Assert.Equal("Lagre fil", Parameters.LongTextArray[7]);
             Assert.Equal("", Parameters.ShortTextArray[6]);
+            File.Delete(file);
+        }
+    
+        [Fact]
+        public void TheLanguagesListSavedIsReadBackWithTheSameTextFiles()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(folder);
+            Parameters.currentParameters = new TextParameters
+            {
+                ApplicationPrivateDataDirectory = folder,
+                ApplicationLanguagesFile = folder + "LanguageTextLanguages.xml"
+            };
+            Parameters.LanguageFiles = new List<Languages>
+            {
+                new Languages { languages_id = 0, languages_status = "0", languages_code = "nb", languages_ThreeLettersCode = "NOB",
+                    languages_language = "Norsk", languages_textFile = folder + "Norsk.xml", languages_description = "Bokmål" }
+            };
+            Parameters.saveLanguagesLanguages = true;
+
+            Parameters.SaveLanguageFiles();
+            Parameters.LanguageFiles = new List<Languages>();
+            typeof(Parameters).GetMethod("getLanguageFiles", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+            Languages language = Assert.Single(Parameters.LanguageFiles);
+            Assert.Equal(folder + "Norsk.xml", language.languages_textFile);
+            Assert.Equal("NOB", language.languages_ThreeLettersCode);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void LogWritesTheLineWithTheSeverityName()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".log");
+            Parameters.currentParameters = new TextParameters { ApplicationLogFile = file };
+            Parameters.severityCodesText[3] = "Exception";
+
+            Log.applogg(SEVERITYENUM.Exception, "Program", "Method()", "Something failed");
+
+            string line = Assert.Single(File.ReadAllLines(file));
+            Assert.Contains("Severity=Exception", line);
+            Assert.Contains("Program=Program Method=Method() Message=Something failed", line);
             File.Delete(file);
         }
     }

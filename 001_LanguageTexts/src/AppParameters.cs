@@ -634,7 +634,7 @@ namespace LanguageTexts
             {
                 if (isDataLoaded == true)
                 {
-                    Parameters.currentParameters.showMenuBar = false;
+                    Parameters.currentParameters.showMenuBar = CheckBox_showMenuBar.IsChecked == true;
                     setReadyToSave();
                 }
             }
@@ -650,7 +650,7 @@ namespace LanguageTexts
             {
                 if (isDataLoaded == true)
                 {
-                    Parameters.currentParameters.showToolBar = false;
+                    Parameters.currentParameters.showToolBar = CheckBox_showToolBar.IsChecked == true;
                     setReadyToSave();
                 }
             }
@@ -780,7 +780,8 @@ namespace LanguageTexts
                 // Each stored colour string is converted in turn: button foreground, button
                 // background, top grid, canvas, data grid, labels, toolbar and menu bar, then text
                 // boxes. A null or unparsable string throws, the catch ends the method, and every
-                // later group keeps its XAML look.
+                // later group keeps its XAML look; only the label background, null by default, is
+                // skipped when it is null.
                 BrushConverter bc = new BrushConverter();
                 ColorConverter cc = new ColorConverter();
                 Brush s = (Brush)bc.ConvertFromString(Parameters.currentParameters.buttonForegroundColor.ToString());
@@ -790,7 +791,7 @@ namespace LanguageTexts
                 Button_Font.Foreground = s;
                 Button_ForeGroundColor.Background = s;
                 textBox_ForegroundColor.Text = "FORE";
-                textBox_ButtonForegroundColor.Background = s;
+                textBox_ButtonForegroundColor.Foreground = s;
                 // Buttons Background color
                 s = (Brush)bc.ConvertFromString(Parameters.currentParameters.buttonBackgroundColor.ToString());
                 Button_BackGroundColor.Background = s;
@@ -822,15 +823,15 @@ namespace LanguageTexts
                 textBox_DataGridBackgroundColor.Background = s;
                 s = (Brush)bc.ConvertFromString(Parameters.currentParameters.dataGridForegroundColor.ToString());
                 Button_DataGridForeGroundColor.Background = s;
-                textBox_DataGridForegroundColor.Background = s;
+                textBox_DataGridForegroundColor.Foreground = s;
                 // all labels that have the same color
-                Brush nb = (Brush)bc.ConvertFromString(Parameters.currentParameters.labelBackgroundColor.ToString());
                 // In transparent mode the labels keep the background given in XAML, which sets
                 // none. The swatch textBox_labelBackgroundColor is not filled either, so it keeps
                 // its default until a colour is picked, and prepareToSave stores that default as
                 // labelBackgroundColor.
-                if (this.isLabelBackground_Transeperant == false)
+                if (this.isLabelBackground_Transeperant == false && Parameters.currentParameters.labelBackgroundColor != null)
                 {
+                    Brush nb = (Brush)bc.ConvertFromString(Parameters.currentParameters.labelBackgroundColor.ToString());
                     this.label_TopToobarBackgroundColor.Background = nb;
                     label_liceseKey.Background = nb;
                     label_labelBackgroundColor.Background = nb;
@@ -997,6 +998,8 @@ namespace LanguageTexts
                 textBox_severityText5.Foreground = tbcr;
                 textBox_severityText6.Foreground = tbcr;
                 textBox_severityText7.Foreground = tbcr;
+                // prepareToSave reads textBoxForegroundColor from this swatch.
+                textBox_ForegroundColor.Foreground = tbcr;
 
             }
             catch (Exception e) { Log.applogg(SEVERITYENUM.Exception, programName, "setColors()", e.Message.ToString()); }

@@ -10,7 +10,7 @@ namespace LanguageTexts
     {
         /// <summary>
         /// Raised for find next, replace and replace all alike; the handler tells them apart by the
-        /// *_Clicked flags, which are set but never reset here.
+        /// *_Clicked flags, which the handler resets once it has acted on them.
         /// </summary>
         public delegate void infoevent(Object sender, EventArgs e);
         public event infoevent dlgevent;

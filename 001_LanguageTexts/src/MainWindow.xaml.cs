@@ -25,7 +25,8 @@ namespace LanguageTexts
         /// </summary>
         private int numberOfTextElements = -1;
         /// <summary>
-        /// One instance serves every Find. Each use adds another InfoEvent handler to it.
+        /// Each Find opens a new find dialog with one InfoEvent handler, since a closed window
+        /// cannot be shown again.
         /// </summary>
         private FindReplaceDialog objFindReplaceModelessDialogBox = new global::LanguageTexts.FindReplaceDialog();
         private FindReplaceDialog objFindModelessDialogBox = new global::LanguageTexts.FindReplaceDialog();
@@ -270,6 +271,8 @@ namespace LanguageTexts
                 dataGridTexts.ItemsSource = Parameters.TextsList;
                 // All rows share one language id, so that column is hidden.
                 dataGridTexts.Columns[1].Visibility = Visibility.Hidden;
+                // The new language now exists, so a later Open opens the chosen file.
+                Parameters.createNewLanguage = false;
             }
             catch (Exception ex) { Log.applogg(4, programName, "CreateNewEmptyLanguageFile()", ex.Message.ToString()); }
         }
@@ -322,6 +325,8 @@ namespace LanguageTexts
                 Parameters.getApplicationparameters(textBox_TooltipText);
                 InitializeComponent();
                 Parameters.TextsList.Clear();
+                // The cleared list is nothing to save.
+                Parameters.TextContentChanged = false;
                 dataGridTexts.ItemsSource = null;
                 textBox_id.Text = "0";
                 textBox_language_id.Text = "";
@@ -506,6 +511,24 @@ namespace LanguageTexts
         }
         private void MenuItem_SaveAsLanguageFileClick(object sender, RoutedEventArgs e) //saveas Language File
         {
+            try
+            {
+                Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
+                saveFileDialog.Filter = "XML files (*.xml)|*.xml";
+                saveFileDialog.DefaultExt = ".xml";
+                if (saveFileDialog.ShowDialog() == true)
+                {
+                    foreach (Languages currentLanguage in Parameters.LanguageFiles)
+                    {
+                        if (currentLanguage.languages_id == Parameters.selectedLanguage_id) { Parameters.selectedLanguage = currentLanguage; }
+                    }
+                    Parameters.selectedLanguage.languages_textFile = saveFileDialog.FileName;
+                    Parameters.currentLanguageFile = saveFileDialog.FileName;
+                    textBox_LanguageFileName.Text = saveFileDialog.FileName;
+                    SaveTexts();
+                }
+            }
+            catch (Exception ex) { Log.applogg(4, programName, "MenuItem_SaveAsLanguageFileClick()", ex.Message.ToString()); }
         }
         private void MenuItem_PrintPreViewLanguageFileClick(object sender, RoutedEventArgs e) //PrintPreview Language File
         {
@@ -1013,8 +1036,7 @@ namespace LanguageTexts
                 // Clears the toolbar search box. InfoEvent fills it from the dialog before each
                 // search.
                 TextBox_SearchText.Text = string.Empty;
-                // The same dialog instance is shown again on each Find, and each call adds another
-                // InfoEvent subscription.
+                this.objFindModelessDialogBox = new FindReplaceDialog();
                 this.objFindModelessDialogBox.dlgevent += new FindReplaceDialog.infoevent(InfoEvent);
                 this.objFindModelessDialogBox.findString = true;
                 this.objFindModelessDialogBox.replaceString = false;
@@ -1069,7 +1091,7 @@ namespace LanguageTexts
                         string replaceText = findReplace.replaceTEXT.ToString();
                         string originalText = findReplace.searchTEXT.ToString();
                         // The pointer holds the step after the matched field, so 1 means the hit
-                        // was in short text, 2 long, 3 tooltip and 4 note.
+                        // was in short text, 2 long, 3 tooltip, 4 note, 5 help and 0 description.
                         if (startSearchInColumn == 1) 
                         {
                             string fullShortText = textBox_ShortText.Text.ToString();
@@ -1114,6 +1136,15 @@ namespace LanguageTexts
                         }
                         else if (startSearchInColumn == 5) 
                         {
+                            string fullText = textBox_HelpText.Text.ToString();
+                            string newTextString = fullText.Replace(originalText, replaceText);
+                            textBox_HelpText.Text = newTextString.ToString();
+                            this.numberOfTextReplacements = this.numberOfTextReplacements + 1;
+                            dataGridTexts.Focus();
+                            ButtonFindText_Click(null, null);
+                        }
+                        else if (startSearchInColumn == 0) 
+                        {
                             string fullText = textBox_DescriptionText.Text.ToString();
                             string newTextString = fullText.Replace(originalText, replaceText);
                             textBox_DescriptionText.Text = newTextString.ToString();
@@ -1131,10 +1162,12 @@ namespace LanguageTexts
                         // detail boxes show the old text until another row is selected.
                         replaceAllOccurencesOfText(originalText, replaceText);
                     }
-                    // Clears the find flags so the next dialog event is not taken as another Find
-                    // Next.
+                    // Clears the button flags so the next dialog event is not taken as the same
+                    // button again.
                     findReplace.Button_Find_Next_Clicked = false;
                     findReplace.Button_Find_Next_For_Replace_Clicked = false;
+                    findReplace.Button_Replace_once_Clicked = false;
+                    findReplace.Button_Replace_All_Clicked = false;
                 }
             }
             catch (Exception ex) { Log.applogg(4, programName, "InfoEvent()", ex.Message.ToString()); }
@@ -1213,6 +1246,9 @@ namespace LanguageTexts
                         dataGridTexts.Focus();
                         if (numberOfTextReplacements > 0)
                         {
+                            // The rows were changed directly: mark the file changed and redraw the grid.
+                            setReadyToSave();
+                            dataGridTexts.Items.Refresh();
                             StatusBarText.Text = "Text replaced " + this.numberOfTextReplacements.ToString() + " times";
                         }
                         else

@@ -750,16 +750,33 @@ namespace LanguageTexts
                 // elsewhere.
                 if (saveLanguagesLanguages == true)
                 {
-                    // This writes to Languages.xml in the user data folder. It is not the
-                    // ApplicationLanguagesFile that getLanguageFiles reads, unless the two point
-                    // to the same path.
-                    string filename = currentUserPrivateDataDirectory + "Languages.xml";
+                    // Written to the ApplicationLanguagesFile that getLanguageFiles reads. That reader
+                    // puts ApplicationPrivateDataDirectory in front of each text file, so the text
+                    // files are stored without it.
+                    string filename = currentParameters.ApplicationLanguagesFile.ToString();
                     string newFileName = currentLanguageDirectory.ToString() + "\\" + currentLanguageFile.ToString();
+                    string privateDirectory = currentParameters.ApplicationPrivateDataDirectory.ToString();
+                    List<Languages> languagesToSave = new List<Languages>();
+                    foreach (Languages language in LanguageFiles)
+                    {
+                        string textFile = language.languages_textFile.ToString();
+                        if (textFile.StartsWith(privateDirectory)) { textFile = textFile.Substring(privateDirectory.Length); }
+                        languagesToSave.Add(new Languages
+                        {
+                            languages_id = language.languages_id,
+                            languages_status = language.languages_status,
+                            languages_code = language.languages_code,
+                            languages_ThreeLettersCode = language.languages_ThreeLettersCode,
+                            languages_language = language.languages_language,
+                            languages_textFile = textFile,
+                            languages_description = language.languages_description
+                        });
+                    }
 
                     XmlSerializer xsSubmit = new XmlSerializer(typeof(List<Languages>));
 
                     TextWriter Textfile = new StreamWriter(filename);
-                    xsSubmit.Serialize(Textfile, LanguageFiles);
+                    xsSubmit.Serialize(Textfile, languagesToSave);
                     Textfile.Close();
                 }
             }

@@ -1122,10 +1122,10 @@ namespace TallaTia
                 TallaTiaParameters.StartFeeCanBeeText[1] = textBox_StartFeeToBee_1.Text.ToString();
 
 
-                TallaTiaParameters.LongTextArray[440] = textBox_ProductStatusType0.Text.ToString();
-                TallaTiaParameters.LongTextArray[441] = textBox_ProductStatusType1.Text.ToString();
-                TallaTiaParameters.LongTextArray[442] = textBox_ProductStatusType2.Text.ToString();
-                TallaTiaParameters.LongTextArray[443] = textBox_ProductStatusType3.Text.ToString();
+                TallaTiaParameters.ProductStatusTypesText[0] = textBox_ProductStatusType0.Text.ToString();
+                TallaTiaParameters.ProductStatusTypesText[1] = textBox_ProductStatusType1.Text.ToString();
+                TallaTiaParameters.ProductStatusTypesText[2] = textBox_ProductStatusType2.Text.ToString();
+                TallaTiaParameters.ProductStatusTypesText[3] = textBox_ProductStatusType3.Text.ToString();
 
                 TallaTiaParameters.LoanTypesText[0] = textBox_LoanType0.Text.ToString();
                 TallaTiaParameters.LoanTypesText[1] = textBox_LoanType1.Text.ToString();

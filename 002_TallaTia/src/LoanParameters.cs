@@ -10,8 +10,7 @@ namespace TallaTia
     public class LoanParameters
     {
         /// <summary>
-        /// Products code logs through Log.applogg with a severity keyword; this number is not
-        /// consulted there.
+        /// Log.applogg writes only the messages whose severity is greater than this number.
         /// </summary>
         public int logSeverityGreatherThan { get; set; }        // eg: let's log on severity error and above
         public string applicationConfigurationFile { get; set; }

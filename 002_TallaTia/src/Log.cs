@@ -14,7 +14,7 @@ namespace TallaTia
                 string outtext = "";
                 // Only severities strictly above the threshold are written. Equal ones are
                 // dropped.
-                if (severity > TallaTiaParameters.currentParameters.loggingSeverityGreaterThan)
+                if (severity > TallaTiaParameters.currentParameters.logSeverityGreatherThan)
                 {
                     try
                     {

@@ -247,18 +247,18 @@ namespace TallaTia
                     }
                     if (TallaTiaProducts.LoanProductsList[CurrentProductNumber].productNumber_of_days_between_Instalments == 90)
                     {
-                        comboBox_Repayment_Each.Text = TallaTiaParameters.ShortTextArray[412].ToString();
+                        comboBox_Repayment_Each.Text = TallaTiaParameters.PaymentEvryText[1].ToString();
                         currentLoan.comboBox_Repayment_Each_index = 1;
 
                     }
                     if (TallaTiaProducts.LoanProductsList[CurrentProductNumber].productNumber_of_days_between_Instalments == 180)
                     {
-                        comboBox_Repayment_Each.Text = TallaTiaParameters.ShortTextArray[413].ToString();
+                        comboBox_Repayment_Each.Text = TallaTiaParameters.PaymentEvryText[2].ToString();
                         currentLoan.comboBox_Repayment_Each_index = 2;
                     }
                     if (TallaTiaProducts.LoanProductsList[CurrentProductNumber].productNumber_of_days_between_Instalments == 360)
                     {
-                        comboBox_Repayment_Each.Text = TallaTiaParameters.ShortTextArray[414].ToString();
+                        comboBox_Repayment_Each.Text = TallaTiaParameters.PaymentEvryText[3].ToString();
                         currentLoan.comboBox_Repayment_Each_index = 3;
                     }
 

@@ -24,7 +24,7 @@ namespace TallaTia
                 string dateSeparator = DateTimeFormatInfo.CurrentInfo.DateSeparator;
                 string userName = Environment.UserName;
                 Environment.MachineName.ToString();
-                string str20 = TallaTiaParameters.ApplicationOwner.ToString();
+                string str20 = TallaTiaParameters.currentParameters.ApplicationOwner.ToString();
                 this.textBox_calculatedLoanData.IsReadOnly = false;
                 string str1 = "Produkt.:";
                 string str2 = "Lånebeløp";

@@ -194,7 +194,7 @@ namespace TallaTia
             {
                 if (TallaTiaParameters.currentUserLicenceValid)
                 {
-                    string languageCode = TallaTiaParameters.currentUserLanguageThreeLettersCode.ToString();
+                    string languageCode = TallaTiaParameters.currentParameters.currentUserLanguageThreeLettersCode.ToString();
                     string docName = TallaTiaParameters.ApplicationDirectory + "\\Documentation\\TallaTiaUserDocumentation_" + languageCode + ".mht";
                     // When no document exists for the current three-letter language code, the
                     // language-neutral document is opened instead.
@@ -223,7 +223,7 @@ namespace TallaTia
         {
             try
             {
-                string languageCode = TallaTiaParameters.currentUserLanguageThreeLettersCode.ToString();
+                string languageCode = TallaTiaParameters.currentParameters.currentUserLanguageThreeLettersCode.ToString();
                 string docName = TallaTiaParameters.ApplicationDirectory + "Documentation\\TallaTiaShortInfo_" + languageCode + ".pdf";
                 if (File.Exists(docName))
                 {
@@ -308,7 +308,7 @@ namespace TallaTia
                 // Without a valid licence and after more than 124 startups, the whole menu and
                 // toolbar are disabled. The trial-expired message is shown in place of the welcome
                 // window.
-                if (!TallaTiaParameters.currentUserLicenceValid && TallaTiaParameters.currentNumberOfStartups > 124)
+                if (!TallaTiaParameters.currentUserLicenceValid && TallaTiaParameters.currentParameters.numberOfStartups > 124)
                 {
                     Topmenu.IsEnabled = false;
                     GarnevikMeterToolbar.IsEnabled = false;

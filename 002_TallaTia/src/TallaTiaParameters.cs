@@ -125,7 +125,7 @@ namespace TallaTia
                         if (elementKey == "applicationConfigurationFile")             { currentParameters.applicationConfigurationFile              = elementValue.ToString(); }
                         if (elementKey == "ApplicationCommonDataDirectory")           { currentParameters.ApplicationCommonDataDirectory            = elementValue.ToString(); }
                         if (elementKey == "ApplicationCodeDirectory")                 { currentParameters.ApplicationCodeDirectory                  = elementValue.ToString(); }
-                        if (elementKey == "ApplicationPrivateDataDirectory")          { currentParameters.currentUserPrivateDataDirectory                   = elementValue.ToString(); }
+                        if (elementKey == "ApplicationPrivateDataDirectory" || elementKey == "currentUserPrivateDataDirectory") { currentParameters.currentUserPrivateDataDirectory                   = elementValue.ToString(); }
                         if (elementKey == "ApplicationLogFile")                       { currentParameters.ApplicationLogFile                        = elementValue.ToString(); }
                         if (elementKey == "ProductFile")                              { currentParameters.ProductFile                               = elementValue.ToString(); }
                         if (elementKey == "ApplicationOwner")                         { currentParameters.ApplicationOwner                          = elementValue.ToString(); }

@@ -693,7 +693,7 @@ namespace TallaTia
     public string currentNumberSeparator = CultureInfo.CurrentCulture.NumberFormat.CurrencyGroupSeparator.ToString();
     public string currentDecimalPoint = CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator.ToString();
     #endregion Language dependent variables
-    private DoubleAnimation da = new DoubleAnimation();
+    private DoubleAnimation da;
 
     }
 }

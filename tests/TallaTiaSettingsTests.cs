@@ -1,0 +1,109 @@
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using TallaTia;
+using Xunit;
+
+namespace Tests
+{
+    public class TallaTiaSettingsTests
+    {
+        [Fact]
+        public void TheLogThresholdInTheSettingsFileDropsLowerSeverities()
+        {
+            using (var folder = new TallaTiaFolder())
+            {
+                TallaTiaParameters.getApplicationparameters();
+                string settingsFile = folder.Private + "TallaTiaConfig.xml";
+                XDocument settings = XDocument.Load(settingsFile);
+                settings.Root.Element("logSeverityGreatherThan").Value = "2";
+                settings.Save(settingsFile);
+                TallaTiaParameters.getApplicationparameters();
+
+                Log.applogg(1, "Test", "Notice()", "not written");
+                Log.applogg(4, "Test", "Error()", "written");
+
+                string log = File.ReadAllText(TallaTiaParameters.currentParameters.ApplicationLogFile);
+                Assert.DoesNotContain("Method=Notice()", log);
+                Assert.Contains("Severity=Error User=", log);
+                Assert.Contains("Method=Error() Message=written", log);
+            }
+        }
+
+        [Fact]
+        public void TheSavedPrivateFolderIsReadBackAtTheNextStart()
+        {
+            using (var folder = new TallaTiaFolder())
+            {
+                TallaTiaParameters.getApplicationparameters();
+                string chosen = Path.Combine(folder.Root, "chosen") + Path.DirectorySeparatorChar;
+                TallaTiaParameters.currentParameters.currentUserPrivateDataDirectory = chosen;
+                TallaTiaParameters.saveApplicationParameters();
+
+                TallaTiaParameters.currentParameters = new LoanParameters();
+                TallaTiaParameters.getApplicationparameters();
+
+                Assert.Equal(chosen, TallaTiaParameters.currentParameters.currentUserPrivateDataDirectory);
+            }
+        }
+
+        [Fact]
+        public void ProductsAreCreatedWhenMissingAndReadBackAsSaved()
+        {
+            using (var folder = new TallaTiaFolder())
+            {
+                TallaTiaParameters.getApplicationparameters();
+                TallaTiaParameters.currentParameters.ProductFile = folder.Private + "TallaTiaProducts.xml";
+
+                TallaTiaProducts.getProducts();
+                Assert.True(File.Exists(TallaTiaParameters.currentParameters.ProductFile));
+                TallaTiaProducts.getProducts();
+                LoanProduct product = Assert.Single(TallaTiaProducts.LoanProductsList);
+                Assert.Equal("Prod. no. 1", product.productName);
+                Assert.Equal(30, product.productNumber_of_days_between_Instalments);
+
+                product.productNumber_of_days_between_Instalments = 90;
+                TallaTiaProducts.saveProducts();
+                TallaTiaProducts.getProducts();
+
+                product = TallaTiaProducts.AllLoanProductsList.Single();
+                Assert.Equal(90, product.productNumber_of_days_between_Instalments);
+                Assert.Equal(1, product.productToBePaiedEveryIndex);
+            }
+        }
+
+        [Fact]
+        public void ALoanFileAsTheProgramWritesItIsReadIntoTheLoan()
+        {
+            using (var folder = new TallaTiaFolder())
+            {
+                string file = Path.Combine(folder.Root, "loan.xml");
+                File.WriteAllText(file,
+                    "<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"no\"?>\n<!DOCTYPE Loan>\n<Loans>\n  <Loan>\n" +
+                    "    <KontoNummer>12</KontoNummer>\n    <LoanProductName>Boliglån</LoanProductName>\n" +
+                    "    <CalculationStatus>0</CalculationStatus>\n    <Kommentarer></Kommentarer>\n" +
+                    "    <Lånetype>S</Lånetype>\n    <LånetEksistererEllerNytt>NEW</LånetEksistererEllerNytt>\n" +
+                    "    <EtterSkudd_eller_Forskudd>E</EtterSkudd_eller_Forskudd>\n    <Renteberegningsmetode>KONTINENTAL</Renteberegningsmetode>\n" +
+                    "    <antall_Terminer>120</antall_Terminer>\n    <antall_Termindager>30</antall_Termindager>\n" +
+                    "    <Current_Balance>100000</Current_Balance>\n    <Terminbeløp_Avdrag>833</Terminbeløp_Avdrag>\n" +
+                    "    <UtbetalingsDato>01012025</UtbetalingsDato>\n    <NesteForfallsDato>01022025</NesteForfallsDato>\n" +
+                    "    <Nominell_rentesats>5,5</Nominell_rentesats>\n  </Loan>\n</Loans>\n");
+                Loan loan = new Loan();
+
+                new ReadFileIntoCurrentLoan().ReadFileIntoLoan(file, loan);
+
+                Assert.Equal("12", loan.out_AccountNumber);
+                Assert.Equal("Boliglån", loan.LoanProductName);
+                Assert.Equal("S", loan.out_LoanType);
+                Assert.Equal("E", loan.out_Payment_in_arrears_or_Prepay);
+                Assert.Equal("KONTINENTAL", loan.out_InterestRateMethode);
+                Assert.Equal(120, loan.out_Number_of_Instalments);
+                Assert.Equal(100000, loan.out_Current_Balance);
+                Assert.Equal(833, loan.Instalment_on_loan);
+                Assert.Equal("01012025", loan.out_date_for_disbursement);
+                Assert.Equal("01022025", loan.out_date_next_due_date);
+                Assert.Equal(5.5, loan.out_nominal_interest);
+            }
+        }
+    }
+}

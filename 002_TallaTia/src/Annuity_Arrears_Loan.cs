@@ -3775,8 +3775,8 @@ namespace TallaTia
         }
 
         /// <summary>
-        /// Copies the year sums into the out fields. CalculationComments is replaced by the
-        /// transposed text of out_CalculationComments.
+        /// Copies the year sums into the out fields. CalculationComments is replaced by its
+        /// transposed text.
         /// </summary>
         public void Write_Output_Result(Loan thisLoan)
         {
@@ -3785,7 +3785,7 @@ namespace TallaTia
             ClearUp_Before_Write_Output_Result();
 
             CalculationCommentsTranspose cct = new CalculationCommentsTranspose();
-            string txt = cct.transposeComments(thisLoan.out_CalculationComments);
+            string txt = cct.transposeComments(thisLoan.CalculationComments);
 
             thisLoan.CalculationComments = txt;
 

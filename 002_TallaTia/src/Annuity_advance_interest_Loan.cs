@@ -3334,9 +3334,9 @@ namespace TallaTia
             // Sentinel values are cleared before the results are copied out.
             ClearUp_Before_Write_Output_Result();
             CalculationCommentsTranspose calculationCommentNorwegian = new CalculationCommentsTranspose();
-            // The comment text is taken from out_CalculationComments, passed through
-            // transposeComments and then replaces CalculationComments.
-            string outComment = calculationCommentNorwegian.transposeComments(thisLoan.out_CalculationComments);
+            // This run's comment text is passed through transposeComments and replaces
+            // CalculationComments.
+            string outComment = calculationCommentNorwegian.transposeComments(thisLoan.CalculationComments);
             thisLoan.CalculationComments = outComment;
             thisLoan.out_Year_Sum_Interest       = ws_Year_Sum_Interest;
             thisLoan.out_Year_Sum_Fee            = ws_Year_Sum_Fee;

@@ -455,6 +455,7 @@ namespace TallaTia
         {
             try
             {
+                this.textBox_New_Instalment_Date.Text = this.dateTimePicker_New_Instalment_Date.Text.ToString();
                 if (loanLoadedIntoObject)
                 {
                     // This block is repeated in textBox_Future_change_new_instalment_LostFocus.

@@ -569,9 +569,7 @@ namespace TallaTia {
                         }
                     }
                     else {
-                        // The combo text is upper-cased but the array entry is not. This only
-                        // matches when whatToBeRecalculatedArray[2] is stored in upper case.
-                        if (help.ToUpper().CompareTo(currentLoan.whatToBeRecalculatedArray[2]) == 0) {
+                        if (help.CompareTo(currentLoan.whatToBeRecalculatedArray[2]) == 0) {
                             calculateNewInstalment = true;
                             currentLoan.LoanExists_or_New = "EXISTS";
                         }

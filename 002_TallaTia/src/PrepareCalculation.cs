@@ -786,7 +786,7 @@ namespace TallaTia
                     // Clears the pending rate change after it has been reported.
                     thisLoan.new_nominal_interest_rate_for_existing_loan = 999.999;
                     thisLoan.date_for_new_interest_rate_on_existing_loan = "";
-                    thisLoan.recalculated_instalment_on_existing_loan = 999999999;
+                    thisLoan.recalculated_instalment_on_existing_loan = 9999999999;
                 }
             }
         }

@@ -2560,7 +2560,7 @@ namespace TallaTia
             ClearUp_Before_Write_Output_Result();
 
             CalculationCommentsTranspose rq = new CalculationCommentsTranspose();
-            String out_CalculationComments = rq.transposeComments(thisLoan.out_CalculationComments);
+            String out_CalculationComments = rq.transposeComments(thisLoan.CalculationComments);
             thisLoan.CalculationComments = out_CalculationComments;
 
 

@@ -1,0 +1,52 @@
+// Stand-in for TailLogFile.exe, the outside log viewer that View log in both programs starts
+// with the program's log file as its only argument. It prints the last lines of that file and
+// then each line appended to it, until it is closed.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+
+namespace TailLogFile
+{
+    public static class Program
+    {
+        private const int LinesShownAtStart = 20;
+
+        public static int Main(string[] args)
+        {
+            if (args.Length != 1)
+            {
+                Console.Error.WriteLine("Usage: TailLogFile <log file>");
+                return 2;
+            }
+            try
+            {
+                using (FileStream stream = new FileStream(args[0], FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+                using (StreamReader reader = new StreamReader(stream))
+                {
+                    Queue<string> lastLines = new Queue<string>();
+                    string line;
+                    while ((line = reader.ReadLine()) != null)
+                    {
+                        lastLines.Enqueue(line);
+                        if (lastLines.Count > LinesShownAtStart) lastLines.Dequeue();
+                    }
+                    foreach (string shown in lastLines) Console.WriteLine(shown);
+                    // The programs open the log, append one line and close it again, so new lines
+                    // are read as they come.
+                    while (true)
+                    {
+                        line = reader.ReadLine();
+                        if (line == null) Thread.Sleep(500);
+                        else Console.WriteLine(line);
+                    }
+                }
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is NotSupportedException)
+            {
+                Console.Error.WriteLine("Cannot read the log file " + args[0] + ": " + ex.Message);
+                return 1;
+            }
+        }
+    }
+}

@@ -42,9 +42,10 @@ namespace Tests
         }
     
         [Fact]
-        public void TheLanguagesListSavedIsReadBackWithTheSameTextFiles()
+        public void TheLanguagesListSavedIsReadBackOnceWithTheSameTextFiles()
         {
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + Path.DirectorySeparatorChar;
+            string elsewhere = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "English.xml");
             Directory.CreateDirectory(folder);
             Parameters.currentParameters = new TextParameters
             {
@@ -54,17 +55,22 @@ namespace Tests
             Parameters.LanguageFiles = new List<Languages>
             {
                 new Languages { languages_id = 0, languages_status = "0", languages_code = "nb", languages_ThreeLettersCode = "NOB",
-                    languages_language = "Norsk", languages_textFile = folder + "Norsk.xml", languages_description = "Bokmål" }
+                    languages_language = "Norsk", languages_textFile = folder + "Norsk.xml", languages_description = "Bokmål" },
+                new Languages { languages_id = 1, languages_status = "0", languages_code = "en", languages_ThreeLettersCode = "ENG",
+                    languages_language = "English", languages_textFile = elsewhere, languages_description = "Saved with Save As" }
             };
             Parameters.saveLanguagesLanguages = true;
 
             Parameters.SaveLanguageFiles();
-            Parameters.LanguageFiles = new List<Languages>();
-            typeof(Parameters).GetMethod("getLanguageFiles", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            MethodInfo getLanguageFiles = typeof(Parameters).GetMethod("getLanguageFiles", BindingFlags.NonPublic | BindingFlags.Static);
+            getLanguageFiles.Invoke(null, null);
+            // Close reads the list again.
+            getLanguageFiles.Invoke(null, null);
 
-            Languages language = Assert.Single(Parameters.LanguageFiles);
-            Assert.Equal(folder + "Norsk.xml", language.languages_textFile);
-            Assert.Equal("NOB", language.languages_ThreeLettersCode);
+            Assert.Equal(2, Parameters.LanguageFiles.Count);
+            Assert.Equal(folder + "Norsk.xml", Parameters.LanguageFiles[0].languages_textFile);
+            Assert.Equal("NOB", Parameters.LanguageFiles[0].languages_ThreeLettersCode);
+            Assert.Equal(elsewhere, Parameters.LanguageFiles[1].languages_textFile);
             Directory.Delete(folder, true);
         }
 
@@ -80,6 +86,20 @@ namespace Tests
             string line = Assert.Single(File.ReadAllLines(file));
             Assert.Contains("Severity=Exception", line);
             Assert.Contains("Program=Program Method=Method() Message=Something failed", line);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void LogDropsSeveritiesAtOrBelowTheSetting()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".log");
+            Parameters.currentParameters = new TextParameters { ApplicationLogFile = file, logSeverityGreatherThan = 2 };
+
+            Log.applogg(2, "Program", "AtTheSetting()", "dropped");
+            Log.applogg(3, "Program", "Above()", "written");
+
+            string line = Assert.Single(File.ReadAllLines(file));
+            Assert.Contains("Method=Above()", line);
             File.Delete(file);
         }
     }

@@ -12,6 +12,8 @@ namespace LanguageTexts
             
             try
             {
+                // Only severities strictly above the threshold in the settings are written.
+                if (severity <= Parameters.currentParameters.logSeverityGreatherThan) return;
                 // Create ApplicationLog file if not found
                 if (Parameters.currentParameters.ApplicationLogFile == null)
                 {

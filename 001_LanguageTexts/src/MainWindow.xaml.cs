@@ -170,6 +170,8 @@ namespace LanguageTexts
                 // Otherwise it is 65, which leaves room for the 40 pixel toolbar.
                 if (!Parameters.currentParameters.showToolBar) { TopToolBar.Visibility = Visibility.Hidden; DockPanelOnTop.Height = 22; }
                 else { TopToolBar.Visibility = Visibility.Visible; DockPanelOnTop.Height = 65; }
+                if (!Parameters.currentParameters.showMenuBar) { menuBar.Visibility = Visibility.Hidden; }
+                else { menuBar.Visibility = Visibility.Visible; }
 
                 // Adding elements needs a loaded or new language. The New and Open handlers enable
                 // the button again.
@@ -222,7 +224,8 @@ namespace LanguageTexts
             try
             {
                 Parameters.createNewLanguage = true;
-                string newLanguageFile = "Language_new.xml";
+                // Kept in the private folder, where getLanguageFiles reads the list's text files.
+                string newLanguageFile = Parameters.currentParameters.ApplicationPrivateDataDirectory + "Language_new.xml";
                 Parameters.currentLanguageCode = "NEW";
                 Parameters.currentLanguageDirectory = Parameters.currentLanguageDirectory.ToString().ToString();
                 Parameters.newLanguageFileName = newLanguageFile.ToString();
@@ -268,11 +271,14 @@ namespace LanguageTexts
                 textBox_LanguageCode.Text = "New";
                 textBox_LanguageFileName.Text = Parameters.newLanguageFileName.ToString();
                 textBox_Language.Text = " new language";
+                // After an Open, TextsList is the list already bound, so the grid redraws only when rebound.
+                dataGridTexts.ItemsSource = null;
                 dataGridTexts.ItemsSource = Parameters.TextsList;
                 // All rows share one language id, so that column is hidden.
                 dataGridTexts.Columns[1].Visibility = Visibility.Hidden;
                 // The new language now exists, so a later Open opens the chosen file.
                 Parameters.createNewLanguage = false;
+                setReadyToSave();
             }
             catch (Exception ex) { Log.applogg(4, programName, "CreateNewEmptyLanguageFile()", ex.Message.ToString()); }
         }
@@ -317,6 +323,7 @@ namespace LanguageTexts
         {
             try
             {
+                dataGridTexts.Focus();
                 // Only asks when something changed. Answering No drops the changes, because the
                 // list is cleared below.
                 if (Parameters.TextContentChanged && System.Windows.MessageBox.Show("Save changes before exit??", "Question",
@@ -366,12 +373,14 @@ namespace LanguageTexts
                         {
                             dataGridTexts.SelectedItem = row;
                             dataGridTexts.ScrollIntoView(row);
+                            searchTextFoudInDescriptionText = false;
                             FindTextInNextColumn(row as Texts);
                             // FindTextInNextColumn returns after a hit in any field before
                             // description, leaving the row number unchanged. Stopping here keeps
                             // the selection on that hit. After the description step the row number
-                            // has already advanced, so the loop goes on to the next row.
-                            if (startSearchInDataGridRowNumber == dataGridTexts.SelectedIndex) break;
+                            // has already advanced, so the loop goes on to the next row unless
+                            // the description held the hit.
+                            if (startSearchInDataGridRowNumber == dataGridTexts.SelectedIndex || searchTextFoudInDescriptionText) break;
                         }
                         else startSearchInColumn = 0;
                     }
@@ -495,6 +504,7 @@ namespace LanguageTexts
                         textBox_DescriptionText.Focusable = true;
                         Keyboard.Focus(textBox_DescriptionText);
                         textBox_DescriptionText.Select(searchTextIndex, searchText.Length);
+                        searchTextFoudInDescriptionText = true;
                         StatusBarText.Text = "search-text '" + searchText.ToString() + "' found in row " + rowIndex.ToString() + " in description text";
                     }
                 }
@@ -505,6 +515,9 @@ namespace LanguageTexts
         {
             try
             {
+                // Menu and toolbar are focus scopes: moving focus to the grid raises LostFocus on
+                // the detail box being edited, which stores its text in the row.
+                dataGridTexts.Focus();
                 if (Parameters.TextContentChanged) SaveTexts();
             }
             catch (Exception ex) { Log.applogg(4, programName, "MenuItem_SaveLanguageFileClick()", ex.Message.ToString()); }
@@ -513,6 +526,7 @@ namespace LanguageTexts
         {
             try
             {
+                dataGridTexts.Focus();
                 Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
                 saveFileDialog.Filter = "XML files (*.xml)|*.xml";
                 saveFileDialog.DefaultExt = ".xml";
@@ -607,10 +621,8 @@ namespace LanguageTexts
                 // added row only after its ItemsSource is set again.
                 dataGridTexts.ItemsSource = null;
                 dataGridTexts.ItemsSource = Parameters.TextsList;
-                // Selects by position id - 1, which finds the new row only while ids run 1..n
-                // without gaps. With ids 1..5 the new id 6 is at index 5.
-                object itemRow = dataGridTexts.Items[numberOfTextElements - 1];
-                dataGridTexts.SelectedItem = itemRow;
+                // Selects the row just added, whatever gaps the ids have.
+                dataGridTexts.SelectedItem = Parameters.TextsList[Parameters.TextsList.Count - 1];
                 // Rebinding regenerates the column display state, so the language id column has to
                 // be hidden again.
                 dataGridTexts.Columns[1].Visibility = Visibility.Hidden;
@@ -624,17 +636,12 @@ namespace LanguageTexts
             catch (Exception ex) { Log.applogg(4, programName, "FileExit_Click()", ex.Message.ToString()); }
         }
         /// <summary>
-        /// Saves changes and closes exactly like OK, including clearing the flag.
+        /// Closes without saving; Window_Closing asks when there are unsaved changes.
         /// </summary>
         private void button_Cancel_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                if (Parameters.TextContentChanged)
-                {
-                    SaveTexts();
-                    Parameters.TextContentChanged = false;
-                }
                 Close();
             }
             catch (Exception ex) { Log.applogg(4, programName, "button_Cancel_Click()", ex.Message.ToString()); }
@@ -873,6 +880,7 @@ namespace LanguageTexts
         {
             try
             {
+                dataGridTexts.Focus();
                 if (Parameters.TextContentChanged && System.Windows.MessageBox.Show("Save changes before exit??", "Question",
                 System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Warning) == System.Windows.MessageBoxResult.Yes)
                 { SaveTexts(); }
@@ -922,9 +930,9 @@ namespace LanguageTexts
                 Parameters.selectedLanguage.languages_code = textBox_LanguageCode.Text.ToString();
                 Parameters.selectedLanguage.languages_ThreeLettersCode = textBox_LanguageCode.Text.ToString();
                 Parameters.currentLanguageCode = textBox_LanguageCode.Text.ToString();
-                // The file name is derived from the code. "FR" gives "Language_FR.xml". Saving
-                // after a code change writes to the new file name.
-                Parameters.selectedLanguage.languages_textFile = "Language_" + textBox_LanguageCode.Text.ToString() + ".xml";
+                // The file name is derived from the code. "FR" gives "Language_FR.xml" in the private
+                // folder. Saving after a code change writes to the new file name.
+                Parameters.selectedLanguage.languages_textFile = Parameters.currentParameters.ApplicationPrivateDataDirectory + "Language_" + textBox_LanguageCode.Text.ToString() + ".xml";
                 textBox_LanguageFileName.Text = Parameters.selectedLanguage.languages_textFile.ToString();
                 Parameters.currentLanguageFile = Parameters.selectedLanguage.languages_textFile.ToString();
                 setReadyToSave();
@@ -1158,8 +1166,7 @@ namespace LanguageTexts
 
                         string replaceText = findReplace.replaceTEXT.ToString();
                         string originalText = findReplace.searchTEXT.ToString();
-                        // Works directly on the Texts rows rather than the text boxes, so the
-                        // detail boxes show the old text until another row is selected.
+                        // Works directly on the Texts rows rather than the text boxes.
                         replaceAllOccurencesOfText(originalText, replaceText);
                     }
                     // Clears the button flags so the next dialog event is not taken as the same
@@ -1174,8 +1181,7 @@ namespace LanguageTexts
         }
         /// <summary>
         /// Counts changed fields, not occurrences. A field "a-a-a" with "a" replaced counts once,
-        /// and a row that matches in short and note text counts twice. The pass starts at the
-        /// current search row, not at the first row.
+        /// and a row that matches in short and note text counts twice. The pass covers every row.
         /// </summary>
         private void replaceAllOccurencesOfText(string searchText, string replaceText)
         {
@@ -1185,7 +1191,10 @@ namespace LanguageTexts
                 // The counter restarts for each replace-all. Replace-once calls instead add to it
                 // across searches.
                 numberOfTextReplacements = 0;
-                dataGridTexts.SelectedIndex = startSearchInDataGridRowNumber;
+                // Focus leaves the detail boxes before the rows change, so their LostFocus cannot
+                // write old text back afterwards.
+                dataGridTexts.Focus();
+                dataGridTexts.SelectedIndex = 0;
                 foreach (var row in dataGridTexts.Items)
                 {
                     if (counter > dataGridTexts.SelectedIndex)
@@ -1243,12 +1252,13 @@ namespace LanguageTexts
                         startSearchInColumn = 0;
                         StatusBarText.Background = new SolidColorBrush(Colors.Yellow);
                         ((VisualTreeHelper.GetChild(this.dataGridTexts, 0) as Decorator).Child as ScrollViewer).ScrollToTop();
-                        dataGridTexts.Focus();
                         if (numberOfTextReplacements > 0)
                         {
-                            // The rows were changed directly: mark the file changed and redraw the grid.
+                            // The rows were changed directly: mark the file changed, redraw the
+                            // grid and show the selected row's new texts in the detail boxes.
                             setReadyToSave();
                             dataGridTexts.Items.Refresh();
+                            dataGridTexts_SelectedCellsChanged(null, null);
                             StatusBarText.Text = "Text replaced " + this.numberOfTextReplacements.ToString() + " times";
                         }
                         else

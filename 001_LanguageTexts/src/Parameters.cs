@@ -108,6 +108,7 @@ namespace LanguageTexts
                 // folder. The file is looked for here even if a saved applicationConfigurationFile
                 // points elsewhere.
                 currentParameters.applicationConfigurationFile = currentUserPrivateDataDirectory + "LanguageTextApplicationConfig.xml";
+                Directory.CreateDirectory(currentUserPrivateDataDirectory);
                 string configFileName = currentParameters.applicationConfigurationFile.ToString();
 
                 if (File.Exists(configFileName))
@@ -712,15 +713,16 @@ namespace LanguageTexts
             try
             {
                 string fileNameLanguages = currentParameters.ApplicationLanguagesFile.ToString();
+                // Cleared first, so reading the list again gives each language once.
+                LanguageFiles.Clear();
                 if (File.Exists(fileNameLanguages))
                 {
                     var xDoc = XElement.Load(fileNameLanguages);
                     foreach (XElement element in xDoc.Elements())
                     {
                         {
-
-                            // The list is appended to and never cleared, so calling this again
-                            // adds every language a second time.
+                            // A text file saved outside the private folder is stored with its full path.
+                            string textFile = element.Element("languages_textFile").Value.ToString();
                             LanguageFiles.Add(
                                 new Languages
                                 {
@@ -728,7 +730,7 @@ namespace LanguageTexts
                                     languages_code = element.Element("languages_code").Value.ToString(),
                                     languages_language = element.Element("languages_language").Value.ToString(),
                                     languages_description = element.Element("languages_description").Value.ToString(),
-                                    languages_textFile = currentParameters.ApplicationPrivateDataDirectory.ToString() + element.Element("languages_textFile").Value.ToString(),
+                                    languages_textFile = Path.IsPathRooted(textFile) ? textFile : currentParameters.ApplicationPrivateDataDirectory.ToString() + textFile,
                                     languages_status = element.Element("languages_status").Value.ToString(),
                                     languages_ThreeLettersCode = element.Element("languages_ThreeLettersCode").Value.ToString()
                                 });

@@ -1,6 +1,7 @@
 // Stand-in for TailLogFile.exe, the outside log viewer that View log in both programs starts
-// with the program's log file as its only argument. It prints the last lines of that file and
-// then each line appended to it, until it is closed.
+// with the program's log file as its argument. The callers pass the path unquoted, so a path with
+// spaces arrives as several arguments: they are joined by one space. It prints the last lines of
+// that file and then each line appended to it, until it is closed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,14 +15,15 @@ namespace TailLogFile
 
         public static int Main(string[] args)
         {
-            if (args.Length != 1)
+            if (args.Length == 0)
             {
                 Console.Error.WriteLine("Usage: TailLogFile <log file>");
                 return 2;
             }
+            string logFile = string.Join(" ", args);
             try
             {
-                using (FileStream stream = new FileStream(args[0], FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+                using (FileStream stream = new FileStream(logFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
                 using (StreamReader reader = new StreamReader(stream))
                 {
                     Queue<string> lastLines = new Queue<string>();
@@ -44,7 +46,7 @@ namespace TailLogFile
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is NotSupportedException)
             {
-                Console.Error.WriteLine("Cannot read the log file " + args[0] + ": " + ex.Message);
+                Console.Error.WriteLine("Cannot read the log file " + logFile + ": " + ex.Message);
                 return 1;
             }
         }

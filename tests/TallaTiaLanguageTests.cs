@@ -30,7 +30,7 @@ namespace Tests
                     TallaTiaParameters.getApplicationparameters();
 
                     Assert.True(TallaTiaParameters.languageFound);
-                    Assert.Equal(new[] { "Norsk", "English" }, TallaTiaParameters.LanguagesArray[..2]);
+                    Assert.Equal(new[] { "Norsk", "English" }, TallaTiaParameters.LanguagesArray);
                     Assert.Equal("TallaTiaLanguage_NOB.xml", TallaTiaParameters.currentApplicationTextFile);
                     Assert.Equal("Annuitet etterskudd", TallaTiaParameters.ShortTextArray[420]);
                     Assert.Equal("Beregn", TallaTiaParameters.LongTextArray[408]);

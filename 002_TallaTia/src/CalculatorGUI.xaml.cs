@@ -320,6 +320,12 @@ namespace TallaTia
                     currentLoan.new_nominal_interest_rate_for_existing_loan = currentLoan.Future_change_new_interest_rate;
                     currentLoan.date_for_new_interest_rate_on_existing_loan = currentLoan.Future_change_new_interest_rate_from_date;
                     currentLoan.recalculated_instalment_on_existing_loan = currentLoan.Future_change_new_instalment;
+                    // The next calculation reads the plan back from the form: the interest-only
+                    // instalment, then the new instalment at the same rate from the change date.
+                    // The free periods and the change amount are in those already.
+                    textBox_new_nominal_interest_rate_for_existing_loan.Text = currentLoan.nominal_interest.ToString();
+                    textBox_InstalmenmtFreePeriods.Text = string.Empty;
+                    currentLoan.Future_change_instalment_change_amount = 0;
                 }
                 // A loan read from file does not carry these new-rate inputs into the next edit.
                 if (currentLoan.loanLoadedFromFile == true)

@@ -291,6 +291,16 @@ namespace TallaTia
                     currentLoan.Number_of_days_between_Instalments = int.Parse((TallaTiaProducts.LoanProductsList
                     [CurrentProductNumber].productNumber_of_days_between_Instalments).ToString());
 
+                    // A serial product cuts the list down to its first entry below; an annuity
+                    // product gets the whole list back, so that its index exists.
+                    if (TallaTiaProducts.LoanProductsList[CurrentProductNumber].productType.ToString().CompareTo("S") != 0)
+                    {
+                        comboBox_Number_of_capitalization_each_year.Items.Clear();
+                        for (int capitalization = 0; capitalization < 5; capitalization++)
+                        {
+                            comboBox_Number_of_capitalization_each_year.Items.Add(TallaTiaParameters.CapitalizationOfInterestAtText[capitalization].ToString());
+                        }
+                    }
                     if (TallaTiaProducts.LoanProductsList
                             [CurrentProductNumber].productNumber_of_capitalizations_each_year
                         == TallaTiaProducts.LoanProductsList

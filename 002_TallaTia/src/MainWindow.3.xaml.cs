@@ -522,7 +522,7 @@ namespace TallaTia
                     currentLoan.recalculated_instalment_on_existing_loan = currentLoan.Instalment_on_loan;
 
 
-                    currentLoan.Future_change_new_interest_rate_from_date = textBox_new_nominal_interest_rate_for_existing_loan.Text.ToString(); ;
+                    currentLoan.Future_change_new_interest_rate_from_date = textBox_New_Interest_Rate_From.Text.ToString();
                     currentLoan.Future_change_new_interest_rate = double.Parse(textBox_new_nominal_interest_rate_for_existing_loan.Text.ToString());
                     currentLoan.Future_change_new_instalment = currentLoan.Instalment_on_loan;
 
@@ -531,8 +531,10 @@ namespace TallaTia
                     textBox_recalculated_instalment_on_existing_loan.Text = currentLoan.Instalment_on_loan.ToString();
 
 
-                    // Calculated as an existing loan, unlike the NEW rounds in the other branch.
+                    // Calculated as an existing loan, unlike the NEW rounds in the other branch. A
+                    // loan that is still new keeps its disbursement and fee, as the other branch does.
                     currentLoan.LoanExists_or_New = "EXISTS";
+                    if (currentLoan.newLoan) currentLoan.newLoanAsExisting = "yes";
 
                     button_Calculate_Click(sender, e);
 

@@ -438,6 +438,11 @@ namespace TallaTia
             try
             {
                 this.textBox_New_Interest_Rate_From.Text = this.dateTimePicker_New_Interest_Rate_From.Text.ToString();
+                // A rate typed before its date is taken up now, as typing it after the date does.
+                if (this.textBox_New_Nominal_Interest_Rate.Text.CompareTo("") != 0)
+                {
+                    textBox_New_Nominal_Interest_Rate_TextChanged(null, null);
+                }
             }
             catch (Exception exc)
             {

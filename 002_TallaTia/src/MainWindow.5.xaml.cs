@@ -103,19 +103,17 @@ namespace TallaTia
                 // as absent.
                 currentLoan.newLoan = true;
                 currentLoan.loanLoadedFromFile = false;
+                // Reset all reloads the opened file while this is set.
+                currentLoan.loanFileLoaded = false;
                 currentLoan.calculation_done = false;
                 currentLoan.switchSetFirstDueDate = true;
                 currentLoan.switchSetFirstDisbursementDate = true;
                 currentLoan.firstCalculationDone = false;
                 if (comboBox_Select_Product.SelectedIndex == 0)
                 {
-                    // Selecting another product first and then 0 forces a SelectionChanged event
-                    // even though index 0 is already selected. Without it the product defaults
-                    // would not be applied again to the new loan.
-                    comboBox_Select_Product.SelectedIndex = 1;
-                    // This must come after the line above. Setting SelectedIndex to its current
-                    // value raises no event.
-                    comboBox_Select_Product.SelectedIndex = 0;
+                    // Setting SelectedIndex to its current value raises no event, so the product
+                    // defaults are applied to the new loan directly.
+                    comboBox_Select_Product_SelectedIndexChanged(null, null);
                 }
                 else
                 {

@@ -646,7 +646,7 @@ namespace TallaTia
                     languagesToBeSaved = true;
                 }
                 languageFound = false;
-                LanguagesArray                         = new string[LanguagesTable.Rows.Count+1];
+                LanguagesArray                         = new string[LanguagesTable.Rows.Count];
                 int k =                                  0;
                 foreach (DataRow r in LanguagesTable.Rows)
                 {

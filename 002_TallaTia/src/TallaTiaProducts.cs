@@ -271,26 +271,26 @@ namespace TallaTia
                     , productCurrent_Balance = "123456"
                     , productInstalment_on_loan = "0"
                     , productArrangementFee = "555"
-                    , productPeriodic_Administration_Fee = " "
+                    , productPeriodic_Administration_Fee = ""
                     , productInstalment_Fee = "11"
                     , productRoundOff_DailyIndex = 1
                     , productRoundOff_at_CapitalizationIndex = 1
                     , productPercent_Last_InstalmentIndex = 2
 
-                    , productFuture_change_obsDate = " "
-                    , productFuture_change_number_of_instalment_changes = " "
-                    , productFuture_change_instalment_change_interval = " "
-                    , productFuture_change_instalment_change_percent = " "
-                    , productFuture_change_instalment_change_amount = " "
-                    , productFuture_change_new_interest_rate_from_date = " "
-                    , productFuture_change_new_interest_rate = " "
-                    , productFuture_change_new_instalment = " "
+                    , productFuture_change_obsDate = ""
+                    , productFuture_change_number_of_instalment_changes = ""
+                    , productFuture_change_instalment_change_interval = ""
+                    , productFuture_change_instalment_change_percent = ""
+                    , productFuture_change_instalment_change_amount = ""
+                    , productFuture_change_new_interest_rate_from_date = ""
+                    , productFuture_change_new_interest_rate = ""
+                    , productFuture_change_new_instalment = ""
 
                     , productRepaymentYears = "5"
                     , productRepaymentMonths = "0"
                     , productToBePaiedEveryIndex = 0
-                    , productNew_nominal_interest_rate_for_existing_loan = " "
-                    , productDate_for_new_interest_rate_on_existing_loan = " "
+                    , productNew_nominal_interest_rate_for_existing_loan = ""
+                    , productDate_for_new_interest_rate_on_existing_loan = ""
                     , productRecalculated_instalment_on_existing_loan = ""
                     , productShowInSelectList = "YES"
                 });

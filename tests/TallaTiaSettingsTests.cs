@@ -87,6 +87,8 @@ namespace Tests
                     "    <antall_Terminer>120</antall_Terminer>\n    <antall_Termindager>30</antall_Termindager>\n" +
                     "    <Current_Balance>100000</Current_Balance>\n    <Terminbeløp_Avdrag>833</Terminbeløp_Avdrag>\n" +
                     "    <UtbetalingsDato>01012025</UtbetalingsDato>\n    <NesteForfallsDato>01022025</NesteForfallsDato>\n" +
+                    "    <antall_Kapitaliseringer_pr_år>4</antall_Kapitaliseringer_pr_år>\n    <kapitalisering_ved_forfall>N</kapitalisering_ved_forfall>\n" +
+                    "    <Arrangement_fee>555</Arrangement_fee>\n    <TerminGebyr>12,5</TerminGebyr>\n" +
                     "    <Nominell_rentesats>5,5</Nominell_rentesats>\n  </Loan>\n</Loans>\n");
                 Loan loan = new Loan();
 
@@ -103,6 +105,11 @@ namespace Tests
                 Assert.Equal("01012025", loan.out_date_for_disbursement);
                 Assert.Equal("01022025", loan.out_date_next_due_date);
                 Assert.Equal(5.5, loan.out_nominal_interest);
+                // Quarter-end capitalisation and a fee with decimals, which the form is filled from.
+                Assert.Equal(4, loan.out_Number_of_capitalization_each_year);
+                Assert.Equal("N", loan.out_Capitalization_At_Due_Date);
+                Assert.Equal(555, loan.out_Arrangement_fee);
+                Assert.Equal(12.5, loan.out_Instalment_Fee);
             }
         }
     }

@@ -38,17 +38,14 @@ namespace TallaTia
                 currentLoan.Instalment_on_loan = currentLoan.out_Instalment_on_loan;
                 LoanString = currentLoan.Instalment_on_loan.ToString();
                 i = double.Parse(LoanString);
-                i2 = int.Parse(LoanString);
                 textBox_Instalment_on_loan.Text = i.ToString("N0");
                 currentLoan.Arrangement_fee = currentLoan.out_Arrangement_fee;
                 LoanString = currentLoan.Arrangement_fee.ToString();
                 i = double.Parse(LoanString);
-                i2 = int.Parse(LoanString);
                 textBox_Arrangement_Fee.Text = i.ToString("N0");
                 currentLoan.Instalment_Fee = currentLoan.out_Instalment_Fee;
                 LoanString = currentLoan.Instalment_Fee.ToString();
                 i = double.Parse(LoanString);
-                i2 = int.Parse(LoanString);
                 textBox_Instalment_Fee.Text = i.ToString("N0");
                 currentLoan.date_for_disbursement = currentLoan.out_date_for_disbursement;
                 // Stored dates are at least 8 characters, split 2+2+4 and joined with the
@@ -86,83 +83,17 @@ namespace TallaTia
                 else if (currentLoan.Number_of_days_between_Instalments == 180) comboBox_Repayment_Each.Text = TallaTiaParameters.PaymentEvryText[2].ToString();
                 else if (currentLoan.Number_of_days_between_Instalments == 360) comboBox_Repayment_Each.Text = TallaTiaParameters.PaymentEvryText[3].ToString();
                 else comboBox_Repayment_Each.Text = "";
-                // This reads the combo's current text, not the file value. The text is still
-                // whatever the form showed before loading.
-                LoanString = comboBox_Number_of_capitalization_each_year.Text.ToString();
-                currentLoan.Capitalization_At_Due_Date = "N";
-                // Only the combo text is upper-cased, so entry 0 matches only if the language text
-                // is itself upper case. Entries 1 to 4 are compared exactly.
-                if (LoanString.ToUpper().CompareTo(TallaTiaParameters.CapitalizationOfInterestAtText[0].ToString()) == 0)
-                {
-                    currentLoan.Number_of_capitalization_each_year = currentLoan.Number_of_Instalments_each_year;
-                    currentLoan.Capitalization_At_Due_Date = "Y";
-                }
-                else if (LoanString == TallaTiaParameters.CapitalizationOfInterestAtText[1].ToString())
-                {
-                    currentLoan.Number_of_capitalization_each_year = 12;
-                }
-                else if (LoanString == TallaTiaParameters.CapitalizationOfInterestAtText[2].ToString())
-                {
-                    currentLoan.Number_of_capitalization_each_year = 4;
-                }
-                else if (LoanString == TallaTiaParameters.CapitalizationOfInterestAtText[3].ToString())
-                {
-                    currentLoan.Number_of_capitalization_each_year = 2;
-                }
-                else if (LoanString == TallaTiaParameters.CapitalizationOfInterestAtText[4].ToString())
-                {
-                    currentLoan.Number_of_capitalization_each_year = 1;
-                }
-                // The sentinel is replaced by the instalment count, and the combo shows the
-                // per-due-date entry.
-                if (currentLoan.Number_of_capitalization_each_year == 999) // 999 maa beregnes som avdragene pr aar
-                {
-                    currentLoan.Number_of_capitalization_each_year = currentLoan.Number_of_Instalments_each_year;
-                    currentLoan.Capitalization_At_Due_Date = "Y";
-                    comboBox_Number_of_capitalization_each_year.Text = TallaTiaParameters.CapitalizationOfInterestAtText[0].ToString(); // paa
-                }
-                // These two lines overwrite every capitalization value set above with the stored
-                // values. Of the steps above, only the combo text from the sentinel branch
-                // survives.
+                // The loaded values decide the capitalisation, and the combo shows them, since the
+                // calculation that follows the load reads the combo.
                 currentLoan.Capitalization_At_Due_Date = currentLoan.out_Capitalization_At_Due_Date;
                 currentLoan.Number_of_capitalization_each_year = currentLoan.out_Number_of_capitalization_each_year;
-                // With language texts loaded, the combo text decides the capitalization count
-                // again. Without them, the stored values decide the combo text instead.
-                if (TallaTiaParameters.languageFound == true)
-                {
-                    if (LoanString.ToUpper().CompareTo(TallaTiaParameters.CapitalizationOfInterestAtText[0].ToString()) == 0)
-                    {
-                        currentLoan.Number_of_capitalization_each_year = currentLoan.Number_of_Instalments_each_year;
-                        currentLoan.Capitalization_At_Due_Date = "Y";
-                    }
-                    else if (LoanString == TallaTiaParameters.CapitalizationOfInterestAtText[1].ToString())
-                    {
-                        currentLoan.Number_of_capitalization_each_year = 12;
-                    }
-                    else if (LoanString == TallaTiaParameters.CapitalizationOfInterestAtText[2].ToString())
-                    {
-                        currentLoan.Number_of_capitalization_each_year = 4;
-                    }
-                    else if (LoanString == TallaTiaParameters.CapitalizationOfInterestAtText[3].ToString())
-                    {
-                        currentLoan.Number_of_capitalization_each_year = 2;
-                    }
-                    else if (LoanString == TallaTiaParameters.CapitalizationOfInterestAtText[4].ToString())
-                    {
-                        currentLoan.Number_of_capitalization_each_year = 1;
-                    }
-                }
-                else
-                {
-                    // Hopefully only used when language file is missing...
-                    if (currentLoan.Capitalization_At_Due_Date == "Y") comboBox_Number_of_capitalization_each_year.Text = TallaTiaParameters.CapitalizationOfInterestAtText[0].ToString();
-                    // This chain is separate from the "Y" check above. With "Y" and a count of 12,
-                    // the combo therefore ends on entry 1, not entry 0.
-                    if (currentLoan.Number_of_capitalization_each_year == 12) comboBox_Number_of_capitalization_each_year.Text = TallaTiaParameters.CapitalizationOfInterestAtText[1].ToString();
-                    else if (currentLoan.Number_of_capitalization_each_year == 4) comboBox_Number_of_capitalization_each_year.Text = TallaTiaParameters.CapitalizationOfInterestAtText[2].ToString();
-                    else if (currentLoan.Number_of_capitalization_each_year == 2) comboBox_Number_of_capitalization_each_year.Text = TallaTiaParameters.CapitalizationOfInterestAtText[3].ToString();
-                    else if (currentLoan.Number_of_capitalization_each_year == 1) comboBox_Number_of_capitalization_each_year.Text = TallaTiaParameters.CapitalizationOfInterestAtText[4].ToString();
-                }
+                // A serial loan before this one cut the list down to its first entry.
+                if (currentLoan.LoanType != "S") setCapitalizationList();
+                if (currentLoan.Capitalization_At_Due_Date == "Y") comboBox_Number_of_capitalization_each_year.Text = TallaTiaParameters.CapitalizationOfInterestAtText[0].ToString();
+                else if (currentLoan.Number_of_capitalization_each_year == 12) comboBox_Number_of_capitalization_each_year.Text = TallaTiaParameters.CapitalizationOfInterestAtText[1].ToString();
+                else if (currentLoan.Number_of_capitalization_each_year == 4) comboBox_Number_of_capitalization_each_year.Text = TallaTiaParameters.CapitalizationOfInterestAtText[2].ToString();
+                else if (currentLoan.Number_of_capitalization_each_year == 2) comboBox_Number_of_capitalization_each_year.Text = TallaTiaParameters.CapitalizationOfInterestAtText[3].ToString();
+                else if (currentLoan.Number_of_capitalization_each_year == 1) comboBox_Number_of_capitalization_each_year.Text = TallaTiaParameters.CapitalizationOfInterestAtText[4].ToString();
                 currentLoan.Number_of_exempt_from_repayment = currentLoan.out_Number_of_exempt_from_repayment;
                 textBox_InstalmenmtFreePeriods.Text = currentLoan.Number_of_exempt_from_repayment.ToString();
                 // Instalment-free periods zero the instalment in the model only. The text box

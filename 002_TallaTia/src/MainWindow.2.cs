@@ -135,6 +135,19 @@ namespace TallaTia
             }
         }
 
+        /// <summary>
+        /// Gives the capitalisation combo its five entries back, after a serial loan cut the list
+        /// down to its first entry.
+        /// </summary>
+        private void setCapitalizationList()
+        {
+            comboBox_Number_of_capitalization_each_year.Items.Clear();
+            for (int capitalization = 0; capitalization < 5; capitalization++)
+            {
+                comboBox_Number_of_capitalization_each_year.Items.Add(TallaTiaParameters.CapitalizationOfInterestAtText[capitalization].ToString());
+            }
+        }
+
         private void setProductDefaults()
         {
             string productName = "";
@@ -295,11 +308,7 @@ namespace TallaTia
                     // product gets the whole list back, so that its index exists.
                     if (TallaTiaProducts.LoanProductsList[CurrentProductNumber].productType.ToString().CompareTo("S") != 0)
                     {
-                        comboBox_Number_of_capitalization_each_year.Items.Clear();
-                        for (int capitalization = 0; capitalization < 5; capitalization++)
-                        {
-                            comboBox_Number_of_capitalization_each_year.Items.Add(TallaTiaParameters.CapitalizationOfInterestAtText[capitalization].ToString());
-                        }
+                        setCapitalizationList();
                     }
                     if (TallaTiaProducts.LoanProductsList
                             [CurrentProductNumber].productNumber_of_capitalizations_each_year

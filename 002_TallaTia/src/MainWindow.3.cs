@@ -82,8 +82,13 @@ namespace TallaTia
                 writer.WriteElementString("antall_Kapitaliseringer_pr_år", currentLoan.Number_of_capitalization_each_year.ToString());
                 writer.WriteElementString("kapitalisering_ved_forfall", currentLoan.Capitalization_At_Due_Date);
                 writer.WriteElementString("Under_brøkstreken", currentLoan.Below_fraction_line.ToString());
-                writer.WriteElementString("Balance_according_plan", currentLoan.Balance_according_plan.ToString());
-                writer.WriteElementString("Current_Balance", currentLoan.Current_Balance.ToString());
+                // The reload calculates the loan again from the amount before the fee, and a fee
+                // added to the loan is added again. For example, 200000 with an added fee of 1500
+                // is calculated as 201500 and written as 200000.
+                double loanAmount = currentLoan.Current_Balance;
+                if (currentLoan.StartFee_To_Be_added_or_Subtracted == "ADD") loanAmount = loanAmount - currentLoan.Arrangement_fee;
+                writer.WriteElementString("Balance_according_plan", loanAmount.ToString());
+                writer.WriteElementString("Current_Balance", loanAmount.ToString());
                 writer.WriteElementString("Disburse_balance", currentLoan.Disburse_balance.ToString());
                 writer.WriteElementString("Balance_to_be_repayed_from_now", currentLoan.Balance_to_be_repayed_from_now.ToString());
                 writer.WriteElementString("K_Null", currentLoan.Calculated_zero.ToString());

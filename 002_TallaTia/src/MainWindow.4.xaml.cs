@@ -150,10 +150,10 @@ namespace TallaTia
                         currentLoan.Number_of_repayments = currentLoan.Number_of_Instalments;
                     }
 
-                    // int.Parse throws on an empty instalment field or one holding decimals or
-                    // separators. The catch below then logs it, and neither the calculation nor
-                    // the colour reset runs.
-                    if ((int.Parse(textBox_Instalment_on_loan.Text.ToString()) > 0) && (currentLoan.Number_of_repayments > 0))
+                    // Parsed with the culture, so the group separators of an opened loan's "N0"
+                    // instalment pass. An empty field throws; the catch below then logs it, and
+                    // neither the calculation nor the colour reset runs.
+                    if ((double.Parse(textBox_Instalment_on_loan.Text.ToString()) > 0) && (currentLoan.Number_of_repayments > 0))
                     {
                         textBox_Current_Balance.Text = string.Empty;
                     }

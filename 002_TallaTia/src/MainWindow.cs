@@ -645,10 +645,6 @@ namespace TallaTia
                 // Overwrites only a file that still exists; otherwise falls through to Save As.
                 if (System.IO.File.Exists(textBox_LoanFileName.Text.ToString()))
                 {
-                    // Each save lowers Current_Balance in memory by Arrangement_fee before
-                    // writing. For example, 200000 with a fee of 1500 is written as 198500.
-                    currentLoan.Current_Balance = currentLoan.Current_Balance - currentLoan.Arrangement_fee;
-                    currentLoan.Balance_according_plan = currentLoan.Current_Balance;
                     Write_Default_Output_File();
                     FileMenuSave.IsEnabled = true;
                     SaveLoanButton.IsEnabled = true;
@@ -696,8 +692,6 @@ namespace TallaTia
 
                         string filename = dlg.FileName;
                         currentLoan.LoanFileName = filename;
-                        currentLoan.Current_Balance = currentLoan.Current_Balance - currentLoan.Arrangement_fee;
-                        currentLoan.Balance_according_plan = currentLoan.Current_Balance;
                         Write_Default_Output_File();
                         FileMenuSave.IsEnabled = true;
                         SaveLoanButton.IsEnabled = true;
@@ -724,15 +718,15 @@ namespace TallaTia
                 if (firstCalculationDone )
                 {
                     // GetTempFileName creates an empty .tmp file; the schedule text is written
-                    // into it.
-                    string fileName = System.IO.Path.GetTempFileName();
+                    // into the same name with .txt, which Windows opens with a text viewer.
+                    string fileName = System.IO.Path.ChangeExtension(System.IO.Path.GetTempFileName(), ".txt");
                     System.IO.File.WriteAllText(fileName, this.textBox_calculatedLoanData.Text.ToString());
                     string filePath = fileName;
 
                     try
                     {                       
                         // Opens the file through the shell, so which program shows it depends on
-                        // the .tmp file association.
+                        // the .txt file association.
                         Process.Start(filePath);
                     }
                     catch (System.ComponentModel.Win32Exception win32Ex)

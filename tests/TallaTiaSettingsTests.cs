@@ -73,6 +73,39 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewProductFileHoldsTheDefaultProductAlone()
+        {
+            using (var folder = new TallaTiaFolder())
+            {
+                TallaTiaParameters.getApplicationparameters();
+                TallaTiaParameters.currentParameters.ProductFile = folder.Private + "TallaTiaProducts.xml";
+                TallaTiaProducts.getProducts();
+                TallaTiaProducts.LoanProductsList.Single().productName = "Boliglån";
+                TallaTiaProducts.saveProducts();
+                TallaTiaProducts.getProducts();
+
+                // As the products window's Ny produktfil does it.
+                TallaTiaParameters.currentParameters.ProductFile = folder.Private + "TallaTiaProducts_NEW.xml";
+                TallaTiaProducts.createNewProductFile();
+
+                Assert.Equal("Prod. no. 1", Assert.Single(TallaTiaProducts.LoanProductsList).productName);
+                Assert.Single(TallaTiaProducts.AllLoanProductsList);
+                TallaTiaProducts.getProducts();
+                Assert.Equal("Prod. no. 1", Assert.Single(TallaTiaProducts.LoanProductsList).productName);
+            }
+        }
+
+        [Fact]
+        public void ALicenceKeyOfTheServerFormIsRefusedWithoutALicenceServer()
+        {
+            TallaTiaParameters.currentUserLicenceValid = false;
+
+            TallaTiaParameters.verifyUserLicence("ABCDE-FGHIJ-KLMNO-PQRST-UVWXY");
+
+            Assert.False(TallaTiaParameters.currentUserLicenceValid);
+        }
+
+        [Fact]
         public void ALoanFileAsTheProgramWritesItIsReadIntoTheLoan()
         {
             using (var folder = new TallaTiaFolder())

@@ -31,6 +31,11 @@ namespace TallaTia
         private String newLanguageCode = String.Empty;
         private String newLanguageThreeLettersCode = String.Empty;
         private bool isDataLoaded;
+        /// <summary>
+        /// Set by OK after saving, so closing neither asks again nor clears ParametersContentChanged,
+        /// which tells the main window to apply the new settings.
+        /// </summary>
+        private bool isSavedByOK;
         private bool languageChanged;
         private int newLanguageNumber;
 
@@ -65,6 +70,7 @@ namespace TallaTia
                 {
                     prepareToSave();
                     TallaTiaParameters.saveApplicationParameters();
+                    isSavedByOK = true;
 
                 }//if (ParametersContentChanged)
 
@@ -1550,10 +1556,17 @@ namespace TallaTia
                     // message.
                     if (File.Exists(applicationConfigurationFile))
                     {
+                        // The start counter counts the trial, so a reset keeps it.
+                        int numberOfStartups = TallaTiaParameters.currentParameters.numberOfStartups;
                         File.Delete(applicationConfigurationFile);
+                        // Loading without the file sets the defaults in memory. They are saved
+                        // now, and again by the main window when it closes below.
+                        TallaTiaParameters.getApplicationparameters();
+                        TallaTiaParameters.currentParameters.numberOfStartups = numberOfStartups;
+                        TallaTiaParameters.saveApplicationParameters();
                         // Restart launches a new process of this executable. Shutdown then ends
                         // this WPF application, since the Windows Forms call does not end it. The
-                        // new process starts without the deleted file.
+                        // new process starts with the default settings.
                         System.Windows.Forms.Application.Restart();
                         System.Windows.Application.Current.Shutdown();
 
@@ -1570,14 +1583,14 @@ namespace TallaTia
 
         /// <summary>
         /// Raised both by the window's close button and by this.Close() in Save and Cancel. When
-        /// changes are pending it reuses the Cancel prompt. e.Cancel is never set, so the window
+        /// changes are pending and were not saved by OK, it reuses the Cancel prompt. e.Cancel is never set, so the window
         /// closes whichever answer is given.
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             try
             {
-                if (AppParameters.ParametersContentChanged)
+                if (AppParameters.ParametersContentChanged && !isSavedByOK)
                 {
                     button_Cancel_Click(null, null);
                 }//if (ParametersContentChanged)

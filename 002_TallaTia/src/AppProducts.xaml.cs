@@ -810,6 +810,11 @@
                   TallaTiaParameters.currentParameters.ProductFile = createNewFilewithName.ToString();
                   TallaTiaParameters.currentParameters.ProductFile.ToString();
                   TallaTiaProducts.createNewProductFile();
+                  // The window shows the new file and its product, and the main window reloads
+                  // the products when this window closes.
+                  dataGridProducts.ItemsSource = TallaTiaProducts.LoanProductsList;
+                  textBox_ProductsFile.Text = TallaTiaParameters.currentParameters.ProductFile.ToString();
+                  setReadyToSave();
               }
               catch (Exception errmsg) {
                     Log.applogg(4, programName, "button_CreateNewProductFile_Click()", errmsg.Message.ToString());  

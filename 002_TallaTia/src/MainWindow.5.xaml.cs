@@ -301,14 +301,20 @@ namespace TallaTia
                     FileMenuSave.IsEnabled = false;
                     SaveLoanButton.IsEnabled = false;
                     OpenLoanButton.IsEnabled = false;
+                    FileOpenLoan.IsEnabled = false;
                 }
 
-                // Without a valid licence and after more than 124 startups, the whole menu and
-                // toolbar are disabled. The trial-expired message is shown in place of the welcome
-                // window.
+                // Without a valid licence and after more than 124 startups, the menu and toolbar
+                // are disabled, all but Informasjon, where a licence is bought, and Verktøy >
+                // Innstillinger, where its key is entered. The trial-expired message is shown in
+                // place of the welcome window.
                 if (!TallaTiaParameters.currentUserLicenceValid && TallaTiaParameters.currentParameters.numberOfStartups > 124)
                 {
-                    Topmenu.IsEnabled = false;
+                    LoanFileMenu.IsEnabled = false;
+                    MenuItemEdit.IsEnabled = false;
+                    ShowHideToolbar.IsEnabled = false;
+                    Open_Products.IsEnabled = false;
+                    View_Log.IsEnabled = false;
                     GarnevikMeterToolbar.IsEnabled = false;
                     GarnevikMeterByeLicence.Visibility = Visibility.Visible;
                     string messageheader = ("Lånometeret er ferdig utprøvet" + System.Environment.NewLine +

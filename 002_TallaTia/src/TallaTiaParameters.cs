@@ -549,7 +549,7 @@ namespace TallaTia
                 char[]          inArray;
                 inArray             = new char [keyLen];
                 inArray             = LicenseTag.ToCharArray();
-                CurrentUserIsActivatedByServer = true;
+                // CurrentUserIsActivatedByServer is for a licence server to set; none answers here.
                 if (keyLen > 8 && numbersOnly != false)
                 {
                     { 

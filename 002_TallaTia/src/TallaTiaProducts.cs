@@ -224,7 +224,7 @@ namespace TallaTia
         }
 
         /// <summary>
-        /// Adds one default product to LoanProductsList, saves it, then splits the lists.
+        /// Replaces both lists with one default product, saves it, then splits the lists.
         /// productTypeIndex and productCapitalizeInterestAndFeeAtIndex are not assigned here. They
         /// are computed only when the file is read back through putProductsFromFileToList: "A"/"E"
         /// gives 0, and 12 capitalizations with 12 instalments and "Y" gives 0.
@@ -236,6 +236,10 @@ namespace TallaTia
 
             try
             {
+                // A new product file starts from the default product alone, also when products
+                // are loaded already.
+                LoanProductsList = new List<LoanProduct>();
+                AllLoanProductsList = new List<LoanProduct>();
                 List<LoanProduct> newListProducts = new List<LoanProduct>();
                 // Prepare data to add ....
                 string newProductData = " Nytt produkt,    " + DateTime.Now.ToString();

@@ -271,7 +271,8 @@ namespace LanguageTexts
                 textBox_LanguageCode.Text = "New";
                 textBox_LanguageFileName.Text = Parameters.newLanguageFileName.ToString();
                 textBox_Language.Text = " new language";
-                // After an Open, TextsList is the list already bound, so the grid redraws only when rebound.
+                // After an Open, TextsList is the list already bound, so the grid redraws only
+                // when rebound.
                 dataGridTexts.ItemsSource = null;
                 dataGridTexts.ItemsSource = Parameters.TextsList;
                 // All rows share one language id, so that column is hidden.

@@ -1583,8 +1583,8 @@ namespace TallaTia
 
         /// <summary>
         /// Raised both by the window's close button and by this.Close() in Save and Cancel. When
-        /// changes are pending and were not saved by OK, it reuses the Cancel prompt. e.Cancel is never set, so the window
-        /// closes whichever answer is given.
+        /// changes are pending and were not saved by OK, it reuses the Cancel prompt. e.Cancel is
+        /// never set, so the window closes whichever answer is given.
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {

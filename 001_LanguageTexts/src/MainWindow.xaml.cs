@@ -265,6 +265,7 @@ namespace LanguageTexts
                     if (currentLanguage.languages_id == highestId)
                     {
                         Parameters.selectedLanguage_id = highestId;
+                        Parameters.selectedLanguage = currentLanguage;
                         break;
                     }
                 }
@@ -275,6 +276,8 @@ namespace LanguageTexts
                 // when rebound.
                 dataGridTexts.ItemsSource = null;
                 dataGridTexts.ItemsSource = Parameters.TextsList;
+                // Rebinding clears the selection; selecting the first row refills the detail boxes.
+                dataGridTexts.SelectedIndex = 0;
                 // All rows share one language id, so that column is hidden.
                 dataGridTexts.Columns[1].Visibility = Visibility.Hidden;
                 // The new language now exists, so a later Open opens the chosen file.
@@ -360,7 +363,8 @@ namespace LanguageTexts
                 int counter = 1;
                 // Makes setReadyToSave ignore the LostFocus events caused by moving keyboard focus
                 // into a text box to show a hit. Without it, just finding text would mark the file
-                // as changed.
+                // as changed. Focus moves to the grid first, so a detail-box edit is stored.
+                dataGridTexts.Focus();
                 searchInProgress = true;
                 dataGridTexts.SelectedIndex = startSearchInDataGridRowNumber;
                 foreach (var row in dataGridTexts.Items)
@@ -538,6 +542,8 @@ namespace LanguageTexts
                         if (currentLanguage.languages_id == Parameters.selectedLanguage_id) { Parameters.selectedLanguage = currentLanguage; }
                     }
                     Parameters.selectedLanguage.languages_textFile = saveFileDialog.FileName;
+                    // The language list keeps the new file name for the next start.
+                    Parameters.saveLanguagesLanguages = true;
                     Parameters.currentLanguageFile = saveFileDialog.FileName;
                     textBox_LanguageFileName.Text = saveFileDialog.FileName;
                     SaveTexts();
@@ -610,6 +616,7 @@ namespace LanguageTexts
         {
             try
             {
+                dataGridTexts.Focus();
                 // The new id is one above numberOfTextElements. After opening a file whose last
                 // row has id 57, the new row gets id 58. After a new file it gets 3.
                 numberOfTextElements++;
@@ -998,12 +1005,21 @@ namespace LanguageTexts
             catch (Exception ex) { Log.applogg(4, programName, "dataGridTexts_CellEditEnding()", ex.Message.ToString()); }
         }
         /// <summary>
-        /// Any row the grid starts to add is routed through the button handler, so new rows always
-        /// get the next id and the list's language id.
+        /// A row the grid starts to add gets the next id, the list's language id and every field
+        /// set; the grid adds it to the list itself.
         /// </summary>
         private void dataGridTexts_AddingNewItem(object sender, AddingNewItemEventArgs e)
         {
-            try { ButtonAddNewTextElement_Click(null, null); }
+            try
+            {
+                numberOfTextElements++;
+                e.NewItem = new Texts
+                {
+                    text_id = numberOfTextElements, text_language_id = Parameters.TextsList[0].text_language_id,
+                    text_short = "", text_long = "", text_description = "", text_help = "", text_note = "", text_tooltip = ""
+                };
+                setReadyToSave();
+            }
             catch (Exception ex) { Log.applogg(4, programName, "dataGridTexts_AddingNewItem()", ex.Message.ToString()); }
         }
         private void CutLoanButton_Click(object sender, RoutedEventArgs e)

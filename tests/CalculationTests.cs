@@ -131,6 +131,24 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewLoanRecalculatedWithANewRatePaysOutTheSameAmountEachTime()
+        {
+            Loan loan = LoanCalculation.NewLoan("S", "E", 200000, 5, 120);
+            loan.Arrangement_fee = 1500;
+            loan.StartFee_To_Be_added_or_Subtracted = "SUBTRACT";
+            LoanCalculation.Run(loan);
+            // "Beregn betalingsplan på nytt" calculates the loan, still new, as an existing one.
+            loan.LoanExists_or_New = "EXISTS";
+            loan.newLoanAsExisting = "yes";
+            loan.Future_change_new_interest_rate = 6;
+            loan.Future_change_new_interest_rate_from_date = "01012026";
+            LoanCalculation.Run(loan);
+            Assert.Equal(198500, loan.Disburse_balance);
+            LoanCalculation.Run(loan);
+            Assert.Equal(198500, loan.Disburse_balance);
+        }
+
+        [Fact]
         public void InstalmentFreePeriodsPayInterestOnly()
         {
             Loan loan = LoanCalculation.NewLoan("A", "E", 100000, 5, 120);

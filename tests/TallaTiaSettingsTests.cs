@@ -31,14 +31,20 @@ namespace Tests
         }
 
         [Fact]
-        public void TheSavedPrivateFolderIsReadBackAtTheNextStart()
+        public void ASavedPrivateFolderKeepsTheSettingsAtTheReloadAndIsReadBackAtTheNextStart()
         {
             using (var folder = new TallaTiaFolder())
             {
                 TallaTiaParameters.getApplicationparameters();
                 string chosen = Path.Combine(folder.Root, "chosen") + Path.DirectorySeparatorChar;
                 TallaTiaParameters.currentParameters.currentUserPrivateDataDirectory = chosen;
+                TallaTiaParameters.currentParameters.productLicenceKey = "entered key";
                 TallaTiaParameters.saveApplicationParameters();
+
+                // The reload after OK keeps the trial count and the key.
+                TallaTiaParameters.getApplicationparameters();
+                Assert.Equal(2, TallaTiaParameters.currentParameters.numberOfStartups);
+                Assert.Equal("entered key", TallaTiaParameters.currentParameters.productLicenceKey);
 
                 TallaTiaParameters.currentParameters = new LoanParameters();
                 TallaTiaParameters.getApplicationparameters();

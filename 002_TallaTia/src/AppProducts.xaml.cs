@@ -291,8 +291,7 @@
                           TallaTiaProducts.saveProducts();
                       } // Yes
                   } // Product Content is Changed
-                  // Cleared after either answer.
-                  TallaTiaProducts.ProductContentChanged = false;
+                  // The flag stays set, so the main window loads the products file again.
                   Close();
               }
               catch (Exception errmsg ) {

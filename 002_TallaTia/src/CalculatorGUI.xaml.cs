@@ -21,15 +21,11 @@ namespace TallaTia
             {
                 string sd = DateTimeFormatInfo.CurrentInfo.DateSeparator;
                 string LoanString = currentLoan.out_Current_Balance.ToString();
-                // The same text goes through double.Parse and then int.Parse. The balance must
-                // therefore be a whole number, or int.Parse throws and every field below is
-                // skipped.
                 double i = double.Parse(LoanString);
-                int i2 = int.Parse(LoanString);
                 currentLoan.LoanExists_or_New = currentLoan.out_LoanExists_or_New;
-                // "N0" drops decimals and adds group separators, e.g. 1234567 shows as "1,234,567"
-                // in en-US.
-                textBox_Current_Balance.Text = i.ToString("N0");
+                // Group separators, and the decimals of an amount that has them: 1234567 shows as
+                // "1 234 567" and 150000,5 as "150 000,5" in nb-NO.
+                textBox_Current_Balance.Text = i.ToString("#,##0.##");
                 textBox_new_nominal_interest_rate_for_existing_loan.Text = currentLoan.out_new_nominal_interest_rate_for_existing_loan.ToString();
                 textBox_recalculated_instalment_on_existing_loan.Text = currentLoan.out_recalculated_instalment_on_existing_loan.ToString();
                 textBox_Nominel_Interest_Rate.Text = currentLoan.out_nominal_interest.ToString();
@@ -42,11 +38,11 @@ namespace TallaTia
                 currentLoan.Arrangement_fee = currentLoan.out_Arrangement_fee;
                 LoanString = currentLoan.Arrangement_fee.ToString();
                 i = double.Parse(LoanString);
-                textBox_Arrangement_Fee.Text = i.ToString("N0");
+                textBox_Arrangement_Fee.Text = i.ToString("#,##0.##");
                 currentLoan.Instalment_Fee = currentLoan.out_Instalment_Fee;
                 LoanString = currentLoan.Instalment_Fee.ToString();
                 i = double.Parse(LoanString);
-                textBox_Instalment_Fee.Text = i.ToString("N0");
+                textBox_Instalment_Fee.Text = i.ToString("#,##0.##");
                 currentLoan.date_for_disbursement = currentLoan.out_date_for_disbursement;
                 // Stored dates are at least 8 characters, split 2+2+4 and joined with the
                 // culture's date separator before the culture-dependent DateTime.Parse. A shorter
@@ -56,6 +52,7 @@ namespace TallaTia
                 d11 = DateTime.Parse(currentLoan.out_date_next_due_date.Substring(0, 2).ToString() + sd + currentLoan.out_date_next_due_date.Substring(2, 2).ToString() + sd + currentLoan.out_date_next_due_date.Substring(4, 4).ToString());
                 dateTimePicker_First_duedate.SelectedDate = d11;
                 currentLoan.LoanExists_or_New = currentLoan.out_LoanExists_or_New;
+                currentLoan.newLoanAsExisting = currentLoan.out_newLoanAsExisting;
                 currentLoan.LoanType = currentLoan.out_LoanType;
                 currentLoan.Payment_in_arrears_or_Prepay = currentLoan.out_Payment_in_arrears_or_Prepay;
                 // Type letter plus timing letter ("E" or "F") select one of four texts. Any other

@@ -209,6 +209,10 @@ namespace TallaTia
                 {
                     productType = TallaTiaProducts.LoanProductsList[CurrentProductNumber].productType.ToString();
                     paymentMethod = TallaTiaProducts.LoanProductsList[CurrentProductNumber].productPayment_in_arrears_or_Prepay.ToString();
+                    // setLoanTextDetails below reads the loan's type, while the loan-type handler
+                    // waits for a calculation.
+                    currentLoan.LoanType = productType.ToUpper();
+                    currentLoan.Payment_in_arrears_or_Prepay = paymentMethod.ToUpper();
                     if (productType.ToUpper().CompareTo("A") == 0 && paymentMethod.ToUpper().CompareTo("E") == 0)
                     {
                         comboBox_Loan_Type.Text = TallaTiaParameters.LoanTypesText[0].ToString();
@@ -511,6 +515,8 @@ namespace TallaTia
                 currentLoan.out_CalculationComments = "";
                 currentLoan.out_Instalment_on_loan = 0;
                 currentLoan.out_Disburse_balance = 0;
+                // An empty element in the file is not read, so the loan before must not remain.
+                currentLoan.out_newLoanAsExisting = string.Empty;
             }
             catch (Exception ex)
             {

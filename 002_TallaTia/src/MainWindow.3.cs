@@ -84,9 +84,12 @@ namespace TallaTia
                 writer.WriteElementString("Under_brøkstreken", currentLoan.Below_fraction_line.ToString());
                 // The reload calculates the loan again from the amount before the fee, and a fee
                 // added to the loan is added again. For example, 200000 with an added fee of 1500
-                // is calculated as 201500 and written as 200000.
+                // is calculated as 201500 and written as 200000. Only a new loan, or one
+                // recalculated as existing, had the fee added.
                 double loanAmount = currentLoan.Current_Balance;
-                if (currentLoan.StartFee_To_Be_added_or_Subtracted == "ADD") loanAmount = loanAmount - currentLoan.Arrangement_fee;
+                if (currentLoan.StartFee_To_Be_added_or_Subtracted == "ADD"
+                    && (currentLoan.LoanExists_or_New.ToUpper() == "NEW" || currentLoan.newLoanAsExisting.ToUpper() == "YES"))
+                    loanAmount = loanAmount - currentLoan.Arrangement_fee;
                 writer.WriteElementString("Balance_according_plan", loanAmount.ToString());
                 writer.WriteElementString("Current_Balance", loanAmount.ToString());
                 writer.WriteElementString("Disburse_balance", currentLoan.Disburse_balance.ToString());

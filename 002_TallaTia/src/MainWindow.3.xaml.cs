@@ -532,9 +532,10 @@ namespace TallaTia
 
 
                     // Calculated as an existing loan, unlike the NEW rounds in the other branch. A
-                    // loan that is still new keeps its disbursement and fee, as the other branch does.
+                    // loan that is still new, or was opened as one, keeps its disbursement and fee,
+                    // as the other branch does.
                     currentLoan.LoanExists_or_New = "EXISTS";
-                    if (currentLoan.newLoan) currentLoan.newLoanAsExisting = "yes";
+                    if (currentLoan.newLoan || currentLoan.out_newLoanAsExisting.ToUpper() == "YES") currentLoan.newLoanAsExisting = "yes";
 
                     button_Calculate_Click(sender, e);
 

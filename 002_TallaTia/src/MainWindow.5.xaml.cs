@@ -295,6 +295,7 @@ namespace TallaTia
                     // Before the trial runs out, the buy-licence menu item stays hidden. It is
                     // only shown once the lockout below applies.
                     GarnevikMeterByeLicence.Visibility = Visibility.Hidden;
+                    MenuItemEdit.IsEnabled = false;
                     CopyLoanButton.IsEnabled = false;
                     CutLoanButton.IsEnabled = false;
                     FileMenuSaveAs.IsEnabled = false;

@@ -383,9 +383,9 @@ namespace TallaTia
                 else
                 {
                     // Any value other than ADD takes this branch. The amount still to repay stays
-                    // at the current balance.
+                    // at the current balance, and the payout starts from it, as for a new loan.
                     thisLoan.Disburse_balance
-                        = thisLoan.Disburse_balance - thisLoan.Arrangement_fee;
+                        = thisLoan.Current_Balance - thisLoan.Arrangement_fee;
                     //=> first repayment
                     thisLoan.Balance_to_be_repayed_from_now
                         = thisLoan.Current_Balance;

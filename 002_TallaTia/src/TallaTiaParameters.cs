@@ -111,7 +111,9 @@ namespace TallaTia
                 string elementValue = "";
                 string inputFile = "";
 
-                inputFile = currentParameters.currentUserPrivateDataDirectory + "TallaTiaConfig.xml";
+                // A reload reads the file the settings were saved to; a start has none yet and
+                // looks in the per-user folder.
+                inputFile = currentParameters.applicationConfigurationFile ?? currentParameters.currentUserPrivateDataDirectory + "TallaTiaConfig.xml";
                 if (File.Exists(inputFile))
                 {
                     currentParameters.languagesFile = currentParameters.currentUserPrivateDataDirectory + "TallaTiaLanguages.xml";

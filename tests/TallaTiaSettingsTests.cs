@@ -36,13 +36,15 @@ namespace Tests
             using (var folder = new TallaTiaFolder())
             {
                 TallaTiaParameters.getApplicationparameters();
+                string perUser = folder.Private;
                 string chosen = Path.Combine(folder.Root, "chosen") + Path.DirectorySeparatorChar;
                 TallaTiaParameters.currentParameters.currentUserPrivateDataDirectory = chosen;
                 TallaTiaParameters.currentParameters.productLicenceKey = "entered key";
                 TallaTiaParameters.saveApplicationParameters();
 
-                // The reload after OK keeps the trial count and the key.
+                // The reload after OK keeps the trial count, the key and the list of languages.
                 TallaTiaParameters.getApplicationparameters();
+                Assert.Equal(perUser + "TallaTiaLanguages.xml", TallaTiaParameters.currentParameters.languagesFile);
                 Assert.Equal(2, TallaTiaParameters.currentParameters.numberOfStartups);
                 Assert.Equal("entered key", TallaTiaParameters.currentParameters.productLicenceKey);
 

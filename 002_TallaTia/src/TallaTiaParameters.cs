@@ -116,7 +116,8 @@ namespace TallaTia
                 inputFile = currentParameters.applicationConfigurationFile ?? currentParameters.currentUserPrivateDataDirectory + "TallaTiaConfig.xml";
                 if (File.Exists(inputFile))
                 {
-                    currentParameters.languagesFile = currentParameters.currentUserPrivateDataDirectory + "TallaTiaLanguages.xml";
+                    // The list of languages stays the one a start reads, also after a changed folder.
+                    currentParameters.languagesFile = currentParameters.languagesFile ?? currentParameters.currentUserPrivateDataDirectory + "TallaTiaLanguages.xml";
                     foreach (XElement xE in XElement.Load(inputFile).Elements())
                     {
                         int ix = 0;

@@ -666,13 +666,17 @@ namespace TallaTia
                                                     Calculate_Internal_Rate_Of_return();
                                                     double irr3                             = thisLoan.internal_rate_of_return;
                                                     ws_dayNumberNextCapitalization          = ws_dayNumberNextCapitalization + ws_Number_of_Capitalization_Days;
-                                                    if (thisLoan.Status != 9)
+                                                    if (thisLoan.Status != 9 && irr3 <= irr2)
+                                                    {
+                                                        thisLoan.internal_rate_of_return = irr1;
+                                                    }
+                                                    else if (thisLoan.Status != 9)
                                                     {
                                                         // New calculation started at 2023.07.23
                                                         double helningFram      = (irr2 - irr1) / (yr2 - yr1);
                                                         double helningTilbake   = (irr3 - irr2) / (yr3 - yr2);
                                                         // Uses the same extrapolation as the other branch,
-                                                        // but without its sign and steepness checks.
+                                                        // but without its steepness check.
                                                         double diffhelning      = (helningFram * helningFram) / helningTilbake;    //  2011.07.05 0.1250999
                                                         double nullverdi        = (irr1 - (diffhelning * yr1));                     //  2011.07.05 0.910011
                                                                thisLoan.internal_rate_of_return = (diffhelning * ws_dayNumberToday) + nullverdi;
@@ -1777,9 +1781,9 @@ namespace TallaTia
                 }
                 thisLoan.Year_Repayment_Array[thisLoan.Year_Index]               = current_Year.ToString();
                 jc[0]                                                            = new System.Globalization.JulianCalendar();
-                helX                                                             = jc[0].GetYear(dt_Next_Interest_Date);
+                helX                                                             = current_Year;
                 int helx                                                         = jc[0].GetDaysInYear(helX); 
-                // The English method uses 100 times the days in the year of dt_Next_Interest_Date
+                // The English method uses 100 times the days in the new current year
                 // as taken from JulianCalendar, that is 36500 or 36600.
                 if (english_method                                               == 2)
                 {
@@ -1811,7 +1815,7 @@ namespace TallaTia
             DateTime date_bk                                                     = System.DateTime.Parse(current_status);
             System.Globalization.Calendar[] jc                                   = new System.Globalization.Calendar[] { new System.Globalization.JulianCalendar() };
             int   helX                                                           = 0;
-            helX                                                                 = jc[0].GetYear(date_bk);
+            helX                                                                 = date_bk.Year;
             current_Year                                                         = helX;
             current_status                                                       = "31" + (thisLoan.currentDateSeparator) + "12" + (thisLoan.currentDateSeparator) + helX.ToString();
             dt_end_of_year_date                                                  = System.DateTime.Parse(current_status);
@@ -2185,7 +2189,7 @@ namespace TallaTia
                         ws_dayNumberNewInterestRateFrom = 0;
                     }
                 }
-                if (thisLoan.date_for_new_interest_rate_on_existing_loan.CompareTo("") > 0 ||
+                if (thisLoan.date_for_new_interest_rate_on_existing_loan.CompareTo("") > 0 &&
                     thisLoan.date_for_new_interest_rate_on_existing_loan.CompareTo("0") > 0
                    )
                 {
@@ -3044,11 +3048,11 @@ namespace TallaTia
             long helper_6                                     = 0;
             string[] s1_                                      = new string[2];
             // The value is split at a comma, so the current culture must write decimals with a
-            // comma, and double.Parse at the end reads "whole,cents" the same way. "00,00" is
-            // appended so the split always yields a second element. For 1234.567 the text
-            // "1234,56700,00" gives a whole part of 1234 and helper_5a = 56. Further decimals are
-            // dropped, not rounded.
-            s1_                                               = (ws_interest.ToString() + "00,00").Split(',');
+            // comma, and double.Parse at the end reads "whole,cents" the same way. "00,00", or
+            // ",00" for a whole value, is appended so the split always yields a second element.
+            // For 1234.567 the text "1234,56700,00" gives a whole part of 1234 and helper_5a = 56.
+            // Further decimals are dropped, not rounded.
+            s1_                                               = (ws_interest.ToString() + (ws_interest.ToString().Contains(",") ? "00,00" : ",00")).Split(',');
 
             if (s1_[1].CompareTo(null)                        == 0)
             {
@@ -3187,7 +3191,7 @@ namespace TallaTia
             // With any other step, including 0, helper_3 and helper_5a are unchanged, so the
             // result is the value cut to two decimals: 1234.567 becomes 1234.56. The rules only
             // ever round up.
-            string s2_                                      = helper_3.ToString() + "," + helper_5a.ToString();
+            string s2_                                      = helper_3.ToString() + "," + helper_5a.ToString("00");
             ws_r                                            = (double.Parse(s2_));
         }
 
@@ -3203,7 +3207,7 @@ namespace TallaTia
             long helper_5a                                    = 0;
             long helper_6                                     = 0;
             string[] s1_                                      = new string[2];
-            s1_ = (ws_interest.ToString() + "00,00").Split(',');
+            s1_ = (ws_interest.ToString() + (ws_interest.ToString().Contains(",") ? "00,00" : ",00")).Split(',');
 
             if (s1_[1].CompareTo(null)                          == 0)
             {
@@ -3323,7 +3327,7 @@ namespace TallaTia
                     helper_5a                                = 0;
                 }
             }
-            string s2_                                       = helper_3.ToString() + "," + helper_5a.ToString();
+            string s2_                                       = helper_3.ToString() + "," + helper_5a.ToString("00");
             ws_r                                             = double.Parse(s2_);
         }
 

@@ -1064,7 +1064,6 @@
                   int tmpnumber_of_Installments_each_year = 360/tmpNumber_of_days_between_Instalments;
                   textBox_Number_of_Instalments_each_year.Text = tmpnumber_of_Installments_each_year.ToString();
                   
-                  double tmpNumberOfRepaymentYears = -1;
                   int tmpNumberOfRepaymentYearsInt = -1;
                   int remainder = -1;
                   
@@ -1073,19 +1072,14 @@
                   LoanProduct tmpLoanProduct = TallaTiaProducts.LoanProductsList.FirstOrDefault(x => x.productSeqNo == tmpProductPosSeqNo );
                   
                   if (tmpLoanProduct != null) { 
-                      // Years are the product's previous instalments-per-year divided by the new
-                      // count. The division is done in integers before the result is widened to
-                      // double. Example: monthly (12) to quarterly (4) gives 12 / 4 = 3. Yearly
-                      // (1) to monthly (12) gives 1 / 12 = 0.
-                      tmpNumberOfRepaymentYears = tmpLoanProduct.productNumber_of_Instalments_each_year/(360/tmpNumber_of_days_between_Instalments);
-                      // The value comes from integer division, so it is a whole number and its
-                      // text parses back as an int.
-                      tmpNumberOfRepaymentYearsInt = int.Parse(tmpNumberOfRepaymentYears.ToString());
-                      // The remainder of the same division becomes the months value. Example: 12
-                      // and 4 leave 0, and 1 and 12 leave 1. This line and the one above read
-                      // productNumber_of_Instalments_each_year before it is overwritten below, so
-                      // both must stay ahead of that assignment.
-                      Math.DivRem(tmpLoanProduct.productNumber_of_Instalments_each_year, tmpnumber_of_Installments_each_year , out remainder);
+                      // The loan term in years and months is kept. Text that does not parse
+                      // counts as 0.
+                      int.TryParse(tmpLoanProduct.productRepaymentYears, out tmpNumberOfRepaymentYearsInt);
+                      int.TryParse(tmpLoanProduct.productRepaymentMonths, out remainder);
+                      // The instalment count is recalculated for the new interval, the same way
+                      // as in the years and months handlers.
+                      tmpLoanProduct.productNumber_of_Instalments = (tmpNumberOfRepaymentYearsInt*tmpnumber_of_Installments_each_year) + (remainder*30/tmpNumber_of_days_between_Instalments);
+                      textBox_Number_of_Instalments.Text = tmpLoanProduct.productNumber_of_Instalments.ToString();
                       
                       
                       tmpLoanProduct.productToBePaiedEveryIndex  =  tmpComboBox_Number_of_days_between_InstalmentsIndex;

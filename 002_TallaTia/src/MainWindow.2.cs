@@ -473,9 +473,9 @@ namespace TallaTia
                     }
                     if (dayDuedate == "31")
                     {
-                        if (monthDuedate == 4 || monthDuedate == 1 || monthDuedate == 7 || monthDuedate == 8 || monthDuedate == 10)
+                        if (monthDuedate == 4 || monthDuedate == 6 || monthDuedate == 9 || monthDuedate == 11 || monthDuedate == 2)
                         {
-                            dayDuedate = "30";
+                            dayDuedate = DateTime.DaysInMonth(yearDueDate, monthDuedate).ToString();
                         }
                     }
 

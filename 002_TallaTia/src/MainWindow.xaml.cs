@@ -606,10 +606,10 @@ namespace TallaTia {
                 }
 
                 // Total instalments are instalments per year times years, plus the months box
-                // added as raw instalments. For monthly repayment, 3 years and 6 months gives 12 *
-                // 3 + 6 = 42. Number_of_repayments always equals this total.
+                // converted to instalments at the same yearly rate. For monthly repayment, 3 years
+                // and 6 months gives 12 * 3 + 6 = 42. Number_of_repayments always equals this total.
                 currentLoan.Number_of_Instalments = currentLoan.Number_of_Instalments_each_year * number_of_repayments_Year;
-                currentLoan.Number_of_Instalments += number_of_repayments_Month;
+                currentLoan.Number_of_Instalments += number_of_repayments_Month * currentLoan.Number_of_Instalments_each_year / 12;
                 currentLoan.Number_of_repayments = currentLoan.Number_of_Instalments;
             }
             catch (Exception ex) {

@@ -83,6 +83,7 @@ namespace TallaTia
 
             //Serielån
             if (thisLoan.LoanType.ToUpper().ToString() == "S"
+                || thisLoan.LoanType.ToUpper().ToString() == "SERIE"
                 || thisLoan.LoanType.ToUpper().ToString() == "SERIELÅN")
             {
                 // Runs before the zero-count default below, so a serial loan with a zero count
@@ -133,9 +134,8 @@ namespace TallaTia
                 || (thisLoan.InterestRateMethode.ToUpper().CompareTo("365(366)/365(366) ACTUAL") == 0))
             {
                 DateTime dt = System.DateTime.Now;
-                // JulianCalendar counts every fourth year as a leap year, so around a century year
-                // its day count can differ from the Gregorian calendar.
-                System.Globalization.Calendar ky = new System.Globalization.JulianCalendar();
+                // The Gregorian calendar gives the civil year and its 365/366 day count.
+                System.Globalization.Calendar ky = new System.Globalization.GregorianCalendar();
                 Int32 ifDay = 0;
 
                 // Uses the current year from the clock, not a year taken from any loan date.
@@ -241,15 +241,14 @@ namespace TallaTia
             // CompareTo("") > 0 holds for any non-empty string.
             if (thisLoan.Future_change_obsDate.ToUpper().CompareTo("") > 0)
             {
-                // Expects at least eight characters as ddMMyyyy. This is built outside the try, so
-                // a shorter value throws here instead of adding txt009.
-                String tmpObsDate = thisLoan.Future_change_obsDate.Substring(0, 2).ToString()
-                        + thisLoan.currentDateSeparator
-                        + thisLoan.Future_change_obsDate.Substring(2, 2).ToString()
-                        + thisLoan.currentDateSeparator
-                        + thisLoan.Future_change_obsDate.Substring(4, 4).ToString();
                 try
                 {
+                    // Expects at least eight characters as ddMMyyyy. A shorter value adds txt009.
+                    String tmpObsDate = thisLoan.Future_change_obsDate.Substring(0, 2).ToString()
+                            + thisLoan.currentDateSeparator
+                            + thisLoan.Future_change_obsDate.Substring(2, 2).ToString()
+                            + thisLoan.currentDateSeparator
+                            + thisLoan.Future_change_obsDate.Substring(4, 4).ToString();
                     // Parsed with the current culture, so day-month-year order and
                     // currentDateSeparator must match it.
                     DateTime ObsDate = DateTime.Parse(tmpObsDate);
@@ -463,6 +462,7 @@ namespace TallaTia
                 }
                 if ((thisLoan.InterestRateMethode.ToUpper().CompareTo("KONTINENTAL") != 0)
                && (thisLoan.InterestRateMethode.ToUpper().CompareTo("KONTINENTAL (NORSK METODE)") != 0)
+               && (thisLoan.InterestRateMethode.ToUpper().CompareTo("CONTINENTAL") != 0)
                && (thisLoan.InterestRateMethode.ToUpper().CompareTo("ENGELSK") != 0)
                && (thisLoan.InterestRateMethode.ToUpper().CompareTo("ENGLISH") != 0)
                && (thisLoan.InterestRateMethode.ToUpper().CompareTo("EURO") != 0)
@@ -583,14 +583,14 @@ namespace TallaTia
                             + thisLoan.currentDateSeparator
                             + thisLoan.date_for_disbursement.Substring(4, 4).ToString();
 
-                    tmpDate1
-                        = thisLoan.Future_change_obsDate.Substring(0, 2).ToString()
-                            + thisLoan.currentDateSeparator
-                            + thisLoan.Future_change_obsDate.Substring(2, 2).ToString()
-                            + thisLoan.currentDateSeparator
-                            + thisLoan.Future_change_obsDate.Substring(4, 4).ToString();
                     try
                     {
+                        tmpDate1
+                            = thisLoan.Future_change_obsDate.Substring(0, 2).ToString()
+                                + thisLoan.currentDateSeparator
+                                + thisLoan.Future_change_obsDate.Substring(2, 2).ToString()
+                                + thisLoan.currentDateSeparator
+                                + thisLoan.Future_change_obsDate.Substring(4, 4).ToString();
                         DateTime tmpForDate = DateTime.Parse(tmpDate);
 
                         if (DateTime.Parse(tmpDate1) < tmpForDate)

@@ -493,6 +493,7 @@ namespace TallaTia
             catch (Exception myErr)
             {
                 Log.applogg(4, programName, "setSplitterDistance()", myErr.Message.ToString());
+                currentLoan.Status = 9;
             }
         }
     }

@@ -1531,7 +1531,7 @@ namespace TallaTia
 
             currentCalendar = calendars[0];
 
-            year = currentCalendar.GetYear(dt_days);
+            year = dt_days.Year;
 
             int daysInYear;
             daysInYear = currentCalendar.GetDaysInYear(year);
@@ -1579,7 +1579,7 @@ namespace TallaTia
 
             currentCalendar = calendars[0];
 
-            year = currentCalendar.GetYear(dt_days);
+            year = dt_days.Year;
 
             ws_current_Year = year;
 
@@ -1842,6 +1842,7 @@ namespace TallaTia
 
                 ws_dayNumberNextDueDate = dnr360(thisDate1);
                 ws_dayNumberNextDueDate = ws_dayNumberNextDueDate + ws_daysToBeAdded;
+                ws_next_yyyy = Int32.Parse(thisLoan.date_next_due_date.Substring(4, 4).ToString());
 
                 f = "30" + thisLoan.currentDateSeparator + thisLoan.date_today.Substring(2, 2).ToString() + thisLoan.currentDateSeparator + thisLoan.date_today.Substring(4, 4).ToString();
 
@@ -2229,9 +2230,10 @@ namespace TallaTia
             koer = 0;
 
             // The text handling expects the current culture to write a comma before the decimals.
-            // Appending "00,00" guarantees at least two decimal digits and a second part after
-            // Split. Example: 1234.5 becomes "1234,500,00", so koer is 50.
-            string s1 = ((ws_interest).ToString() + "00,00");
+            // Appending "00,00", or ",00" for a whole amount, guarantees at least two decimal
+            // digits and a second part after Split. Example: 1234.5 becomes "1234,500,00", so koer is 50.
+            string s1 = (ws_interest).ToString();
+            s1 = s1.Contains(",") ? s1 + "00,00" : s1 + ",00";
 
             string[] s2 = s1.Split(',');
 
@@ -2366,7 +2368,7 @@ namespace TallaTia
 
             rest = p1;
 
-            string tempNewRate = rest.ToString() + "," + koer.ToString();
+            string tempNewRate = rest.ToString() + "," + koer.ToString("00");
             ws_r = Convert.ToDouble(tempNewRate);
         }
 
@@ -2609,7 +2611,7 @@ namespace TallaTia
             double dr = 0;
 
             if (thisLoan.Instalment_on_loan > 0)
-            {dr = thisLoan.Instalment_on_loan;}
+            {dr = thisLoan.Instalment_on_loan; thisLoan.Instalment_on_loan = 0;}
 
             string s;
 

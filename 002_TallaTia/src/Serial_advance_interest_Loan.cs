@@ -356,7 +356,7 @@ namespace TallaTia
                                               thisLoan.date_next_due_date.Substring(4, 4).ToString();
                                     DateTime myDate1 = System.DateTime.Parse(ws);
                                     myDate1 = myDate1.AddDays((thisLoan.Number_of_days_between_Instalments) * -1);
-                                    thisLoan.date_next_due_date = myDate1.ToString();
+                                    thisLoan.date_next_due_date = myDate1.ToString("ddMMyyyy", CultureInfo.InvariantCulture);
                                     Calculate_Last_Instalment();
                                 }
                                 else
@@ -687,10 +687,14 @@ namespace TallaTia
                                                     Calculate_Internal_Rate_Of_return();
                                                     IRR_3 = thisLoan.internal_rate_of_return;
                                                     ws_dayNumberNextCapitalization = ws_dayNumberNextCapitalization + ws_Number_of_Capitalization_Days;
-                                                    if (thisLoan.Status != 9)
+                                                    if (thisLoan.Status != 9 && IRR_3 <= IRR_2)
+                                                    {
+                                                        thisLoan.internal_rate_of_return = IRR_1;
+                                                    }
+                                                    else if (thisLoan.Status != 9)
                                                     {
                                                         // Same extrapolation as in the branch above, here
-                                                        // without the sign and steepness checks.
+                                                        // without the steepness check.
                                                         gradient_arrears = (IRR_2 - IRR_1) / (day2 - day1);
                                                         IRR_4 = (IRR_3 - IRR_2) / (day3 - day2);
                                                         IRR_5 = (gradient_arrears * gradient_arrears) / (IRR_4);
@@ -1666,9 +1670,9 @@ namespace TallaTia
                 {
 
                     // English method: the divisor follows the length of the year, e.g. 36600 for
-                    // 2024 and 36500 for 2023. The length comes from JulianCalendar for the year
+                    // 2024 and 36500 for 2023. The length comes from GregorianCalendar for the year
                     // of dt_Next_Interest_Date.
-                    cal[0] = new System.Globalization.JulianCalendar();  // Calendar class is abstract
+                    cal[0] = new System.Globalization.GregorianCalendar();  // Calendar class is abstract
                     wYear = cal[0].GetYear(dt_Next_Interest_Date);
                     ws_number_of_days_in_year = cal[0].GetDaysInYear(wYear);
                     thisLoan.Below_fraction_line = ws_number_of_days_in_year * 100;
@@ -1678,7 +1682,7 @@ namespace TallaTia
 
                 thisLoan.Year_Repayment_Array[thisLoan.Year_Index] = ws_current_Year.ToString();
 
-                cal[0] = new System.Globalization.JulianCalendar();  // Calendar class is abstract
+                cal[0] = new System.Globalization.GregorianCalendar();  // Calendar class is abstract
                 wYear = cal[0].GetYear(dt_Next_Interest_Date);
                 ws_number_of_days_in_year = cal[0].GetDaysInYear(wYear);
 
@@ -2098,16 +2102,16 @@ namespace TallaTia
                     dt_Future_change_new_interest_rate_from_date = System.DateTime.Parse(wDate);
                     ws_dayNumberNewInterestRateFrom = dnr360(wDate2);
                 }
-                if (thisLoan.date_for_new_interest_rate_on_existing_loan.CompareTo("") > 0 ||
+                if (thisLoan.date_for_new_interest_rate_on_existing_loan.CompareTo("") > 0 &&
                     thisLoan.date_for_new_interest_rate_on_existing_loan.CompareTo("0") > 0
                     )
                 {
                     wDate = thisLoan.date_for_new_interest_rate_on_existing_loan;
-                    wDate = thisLoan.Future_change_new_interest_rate_from_date.Substring(0, 2).ToString() +
+                    wDate = thisLoan.date_for_new_interest_rate_on_existing_loan.Substring(0, 2).ToString() +
                             System.Globalization.DateTimeFormatInfo.CurrentInfo.DateSeparator +
-                            thisLoan.Future_change_new_interest_rate_from_date.Substring(2, 2).ToString() +
+                            thisLoan.date_for_new_interest_rate_on_existing_loan.Substring(2, 2).ToString() +
                             System.Globalization.DateTimeFormatInfo.CurrentInfo.DateSeparator +
-                            thisLoan.Future_change_new_interest_rate_from_date.Substring(4, 4).ToString();
+                            thisLoan.date_for_new_interest_rate_on_existing_loan.Substring(4, 4).ToString();
                     fixStringDate(wDate);
                     wDate2 = System.DateTime.Parse(wDate);
                     ws_dayNumberNewInterestRateOnRunningLoan = dnr360(wDate2);
@@ -2374,9 +2378,10 @@ namespace TallaTia
             long wDouDou5 = 0;
             long wDouDou25 = 0;
             string bal;
-            // The appended "00,00" makes sure a second part exists to read two cent digits from.
-            // Example: 123,456 becomes "123,45600,00", which gives whole part "123" and cents 45.
-            bal = ws_interest.ToString() + "00,00";
+            // The appended "00,00", or ",00" for a whole amount, makes sure a second part exists to
+            // read two cent digits from. Example: 123,456 becomes "123,45600,00", which gives whole
+            // part "123" and cents 45.
+            bal = ws_interest.ToString() + (ws_interest.ToString().Contains(",") ? "00,00" : ",00");
             string[] bal2 = bal.Split(',');
             if (bal2[1].CompareTo(null) == 0)
             {
@@ -2540,7 +2545,7 @@ namespace TallaTia
 
             // A RoundOff_at_Capitalization value other than 1, 5, 10, 25, 50 or 100 keeps the
             // whole part and the two cent digits as read, so 123,456 gives 123,45.
-            string ws = wIntInt.ToString() + "," + wDouDou2.ToString();
+            string ws = wIntInt.ToString() + "," + wDouDou2.ToString("00");
             ws_r = Double.Parse(ws);
         }
 
@@ -2792,6 +2797,7 @@ namespace TallaTia
             if (thisLoan.Instalment_on_loan > 0)
             {
                 instalment_amount = thisLoan.Instalment_on_loan;
+                thisLoan.Instalment_on_loan = 0;
             }
 
             int wDays;

@@ -516,10 +516,10 @@ namespace TallaTia
         {
             try
             {
-                ProductStatusTypesText[0] = LongTextArray[440].ToString();
-                ProductStatusTypesText[1] = LongTextArray[441].ToString();
-                ProductStatusTypesText[2] = LongTextArray[442].ToString();
-                ProductStatusTypesText[3] = LongTextArray[443].ToString();
+                if (!string.IsNullOrEmpty(LongTextArray[440])) ProductStatusTypesText[0] = LongTextArray[440].ToString();
+                if (!string.IsNullOrEmpty(LongTextArray[441])) ProductStatusTypesText[1] = LongTextArray[441].ToString();
+                if (!string.IsNullOrEmpty(LongTextArray[442])) ProductStatusTypesText[2] = LongTextArray[442].ToString();
+                if (!string.IsNullOrEmpty(LongTextArray[443])) ProductStatusTypesText[3] = LongTextArray[443].ToString();
             }
             catch (Exception ex)
             {

@@ -342,7 +342,7 @@ namespace TallaTia
             // Create or open the specified file.
             System.IO.FileStream fStream;
             try{
-            fStream = System.IO.File.Open(FileName, System.IO.FileMode.OpenOrCreate);
+            fStream = System.IO.File.Open(FileName, System.IO.FileMode.Create);
 
             // Create a new Rijndael object with the specified key and IV.
             System.Security.Cryptography.Rijndael rijndael =

@@ -1906,7 +1906,7 @@ namespace TallaTia
                     if (english_method == 2)
                     {
                         JulianCalendar ws_cal4 = new JulianCalendar();
-                        SCTRCAL09 = ws_cal4.GetYear(dt_Next_Interest_Date);
+                        SCTRCAL09 = current_Year;
                         int days = ws_cal4.GetDaysInYear(SCTRCAL09);
                         thisLoan.Below_fraction_line = days * 100;
                     }
@@ -1914,7 +1914,7 @@ namespace TallaTia
                     thisLoan.Year_Repayment_Array[thisLoan.Year_Index] = current_Year.ToString();
 
                     JulianCalendar cal = new JulianCalendar();
-                    SCTRCAL09 = cal.GetYear(dt_Next_Interest_Date);
+                    SCTRCAL09 = current_Year;
                     int daysInYear = cal.GetDaysInYear(SCTRCAL09);
 
                     if (english_method == 2)
@@ -3467,9 +3467,8 @@ namespace TallaTia
             // Splitting on ',' separates the fraction only where the current culture writes a
             // decimal comma. The appended "00,00" makes sure a second element exists and has at
             // least two digits. Example: 123,45 becomes "123,4500,00", so element 0 is "123" and
-            // the first two fraction digits are 45. A whole value such as 123 becomes "12300,00",
-            // so its element 0 ends in the digit 0.
-            string[] Percent_total = (ws_interest.ToString() + "00,00").Split(',');
+            // the first two fraction digits are 45. A whole value such as 123 gets ",00" instead.
+            string[] Percent_total = (ws_interest.ToString() + (ws_interest.ToString().Contains(",") ? "00,00" : ",00")).Split(',');
 
             if (Percent_total[1].CompareTo(null) == 0)
             {
@@ -3614,7 +3613,7 @@ namespace TallaTia
                 }
             }
 
-            string koll_kron = first_part.ToString() + currentDecimalPoint + last_part.ToString();
+            string koll_kron = first_part.ToString() + currentDecimalPoint + last_part.ToString("00");
             ws_r = double.Parse(koll_kron);
         }
 
@@ -3634,7 +3633,7 @@ namespace TallaTia
             ws_r = (long)ws_interest;
             ws_r += 1;
 
-            string[] Percent_total = (ws_interest.ToString() + "00,00").Split(',');
+            string[] Percent_total = (ws_interest.ToString() + (ws_interest.ToString().Contains(",") ? "00,00" : ",00")).Split(',');
 
             if (Percent_total[1].CompareTo(null) == 0)
             {
@@ -3770,7 +3769,7 @@ namespace TallaTia
                 }
             }
 
-            string koll_kron = first_part.ToString() + currentDecimalPoint + last_part.ToString();
+            string koll_kron = first_part.ToString() + currentDecimalPoint + last_part.ToString("00");
             ws_r = double.Parse(koll_kron);
         }
 

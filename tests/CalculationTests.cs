@@ -62,6 +62,11 @@ namespace Tests
             // 40 kroner are left after 119 × 833 + 833, under 10 %: the last instalment takes them.
             Assert.Equal(120, loan.Instalments_Index);
             AssertRow(loan, 120, "01012035", 4, 873, 0, 877);
+            // Disbursed in early January, the plan's first year is that year.
+            Loan january = LoanCalculation.NewLoan("S", "E", 100000, 5, 120);
+            january.date_for_disbursement = "05012025";
+            january.date_next_due_date = "05022025";
+            Assert.Equal("2026", LoanCalculation.Run(january).Year_Repayment_Array[1]);
         }
 
         [Fact]
@@ -88,6 +93,21 @@ namespace Tests
             // 100000 × 5 × 31 / 36500 = 424.66; then 99365 × 5 × 28 / 36500 = 381.12.
             AssertRow(loan, 1, "01022025", 425, 635, 99365, 1060);
             AssertRow(loan, 2, "01032025", 382, 678, 98687, 1060);
+        }
+
+        [Theory]
+        [InlineData("A")]
+        [InlineData("S")]
+        public void InterestIsRoundedUpToTheStepOrKeepsItsCents(string loanType)
+        {
+            // 123600 × 5 % / 12 = 515, rounded up to the next 10.
+            Loan stepped = LoanCalculation.NewLoan(loanType, "E", 123600, 5, 120);
+            stepped.RoundOff_at_Capitalization = 10;
+            Assert.Equal(520, LoanCalculation.Run(stepped).Instalment_Interest_Array[1]);
+            // 99852 × 5 % / 12 = 416.05, not rounded.
+            Loan unrounded = LoanCalculation.NewLoan(loanType, "E", 99852, 5, 120);
+            unrounded.RoundOff_at_Capitalization = 0;
+            Assert.Equal(416.05, LoanCalculation.Run(unrounded).Instalment_Interest_Array[1]);
         }
 
         [Fact]
@@ -160,6 +180,17 @@ namespace Tests
             AssertRow(loan, 7, "01082025", 417, 687, 99313, 1104);
             Assert.Equal(120, loan.Instalments_Index);
             Assert.Equal(0, loan.Instalment_Balance_To_Be_Repayed_Array[120]);
+            // A serial loan with its instalment given starts repaying it after the free periods.
+            foreach (string payment in new[] { "E", "F" })
+            {
+                Loan serial = LoanCalculation.NewLoan("S", payment, 120000, 5, 120);
+                serial.Number_of_exempt_from_repayment = 3;
+                serial.Instalment_on_loan = 1000;
+                LoanCalculation.Run(serial);
+                Assert.Equal(0, serial.Instalment_Instalment_Array[3]);
+                Assert.Equal(1000, serial.Instalment_Instalment_Array[4]);
+                Assert.Equal(1000, serial.Instalment_Instalment_Array[5]);
+            }
         }
 
         [Fact]
@@ -222,12 +253,14 @@ namespace Tests
         [InlineData("no amount", "FEIL. To av følgende felt må registreres")]
         [InlineData("next due date before disbursement", "Feil, neste forfall må være større enn utbetalingsdato")]
         [InlineData("capitalisation not allowed", "Feil, antall kapitaliseringer pr. år er feil")]
+        [InlineData("unreadable change date", "Feil format i Endringsdato")]
         public void RejectedInputGivesStatus9AndThatRunsMessage(string fault, string message)
         {
             Loan loan = LoanCalculation.NewLoan("A", "E", 100000, 5, 120);
             if (fault == "no amount") loan.Current_Balance = 0;
             if (fault == "next due date before disbursement") loan.date_next_due_date = "01122024";
             if (fault == "capitalisation not allowed") { loan.Capitalization_At_Due_Date = "N"; loan.Number_of_capitalization_each_year = 6; }
+            if (fault == "unreadable change date") loan.Future_change_obsDate = "0";
 
             LoanCalculation.Run(loan);
 

@@ -1813,7 +1813,6 @@ namespace TallaTia
                     current_status                                               = thisLoan.date_interest_calculated_to.Substring(0, 2).ToString() + (thisLoan.currentDateSeparator) + thisLoan.date_interest_calculated_to.Substring(2, 2).ToString() + (thisLoan.currentDateSeparator) + thisLoan.date_interest_calculated_to.Substring(4, 4).ToString();
             }
             DateTime date_bk                                                     = System.DateTime.Parse(current_status);
-            System.Globalization.Calendar[] jc                                   = new System.Globalization.Calendar[] { new System.Globalization.JulianCalendar() };
             int   helX                                                           = 0;
             helX                                                                 = date_bk.Year;
             current_Year                                                         = helX;

@@ -1571,13 +1571,7 @@ namespace TallaTia
 
             DateTime dt_days = DateTime.Parse(tempDate);
             
-            Calendar[] calendars;
-            Calendar currentCalendar;
             int year;
-
-            calendars = new Calendar[] { new JulianCalendar() };
-
-            currentCalendar = calendars[0];
 
             year = dt_days.Year;
 

@@ -125,6 +125,14 @@ namespace Tests
             AssertRow(loan, 2, "01072025", 1226, 1966, 96092, 3192);
             Assert.Equal(40, loan.Instalments_Index);
             Assert.Equal(0, loan.Instalment_Balance_To_Be_Repayed_Array[40]);
+            // Capitalised at each month end from 30.01, the quarter's interest compounds:
+            // more than the 1250 of one simple quarter.
+            Loan monthly = LoanCalculation.NewLoan("A", "E", 100000, 5, 40);
+            monthly.Number_of_Instalments_each_year = 4;
+            monthly.Number_of_days_between_Instalments = 90;
+            monthly.Capitalization_At_Due_Date = "N";
+            monthly.date_next_due_date = "01042025";
+            Assert.Equal(1258, LoanCalculation.Run(monthly).Instalment_Interest_Array[1]);
         }
 
         [Fact]
@@ -247,6 +255,15 @@ namespace Tests
             Assert.Equal(92106, loan.Instalment_Balance_To_Be_Repayed_Array[11]);
             // 92106 × 5 % / 12 = 383.78, rounded up.
             AssertRow(loan, 12, "01022026", 384, 816, 91290, 1200);
+            // 500 above plan, under one instalment: 100500 × 5 % × 10 days / 36000 = 139.58
+            // from the due date 01.02 to today.
+            Loan behind = LoanCalculation.NewLoan("A", "E", 100500, 5, 0);
+            behind.LoanExists_or_New = "EXISTS";
+            behind.Balance_according_plan = 100000;
+            behind.Instalment_on_loan = 1060;
+            behind.date_today = "11022025";
+            LoanCalculation.Run(behind);
+            Assert.Equal(139.58, behind.Incurred_Interest, 2);
         }
 
         [Theory]

@@ -160,8 +160,8 @@ namespace TallaTia
                     thisLoan.date_today.Substring(2, 2).ToString() + thisLoan.currentDateSeparator +
                     thisLoan.date_today.Substring(4, 4).ToString();
 
-                DateTime x = DateTime.Parse(e);
-                dayNumberToday = dnr360(x);
+                dt_date_today = DateTime.Parse(e);
+                dayNumberToday = dnr360(dt_date_today);
 
                 // The interest method name chooses the day count. Kontinental counts 30/360 days.
                 // English counts actual days over a 365- or 366-day year. The other accepted names
@@ -2228,9 +2228,7 @@ namespace TallaTia
                     ws_date_to_parse1 = "30" + thisLoan.currentDateSeparator + thisLoan.date_for_disbursement.Substring(2, 2).ToString() +
                         thisLoan.currentDateSeparator + thisLoan.date_for_disbursement.Substring(4, 4).ToString();
 
-                    fixStringDate(ws_date_to_parse1);
-
-                    ws_dt_to_parse = DateTime.Parse(ws_date_to_parse);
+                    ws_dt_to_parse = DateTime.Parse(fixStringDate(ws_date_to_parse1));
 
                     dayNumberNextEndOfMonth = dnr360(ws_dt_to_parse);
                     dayNumberNextEndOfMonth = dayNumberNextEndOfMonth + ws_daysToBeAdded;

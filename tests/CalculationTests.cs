@@ -271,6 +271,7 @@ namespace Tests
         [InlineData("next due date before disbursement", "Feil, neste forfall må være større enn utbetalingsdato")]
         [InlineData("capitalisation not allowed", "Feil, antall kapitaliseringer pr. år er feil")]
         [InlineData("unreadable change date", "Feil format i Endringsdato")]
+        [InlineData("letters in the disbursement date", "Feil i utbet. dato / mnd.")]
         public void RejectedInputGivesStatus9AndThatRunsMessage(string fault, string message)
         {
             Loan loan = LoanCalculation.NewLoan("A", "E", 100000, 5, 120);
@@ -278,6 +279,7 @@ namespace Tests
             if (fault == "next due date before disbursement") loan.date_next_due_date = "01122024";
             if (fault == "capitalisation not allowed") { loan.Capitalization_At_Due_Date = "N"; loan.Number_of_capitalization_each_year = 6; }
             if (fault == "unreadable change date") loan.Future_change_obsDate = "0";
+            if (fault == "letters in the disbursement date") loan.date_for_disbursement = "01a12025";
 
             LoanCalculation.Run(loan);
 

@@ -419,8 +419,8 @@ namespace TallaTia
 
         /// <summary>
         /// Validates every input field. Codes accumulate because the checks are independent.
-        /// Several Substring and int.Parse calls sit outside any try, so dates must be eight digits
-        /// in ddMMyyyy form.
+        /// Several Substring calls sit outside any try, so dates must have eight characters in
+        /// ddMMyyyy form.
         /// </summary>
         public void General_Input_Control(Loan thisLoan)
         {
@@ -610,16 +610,24 @@ namespace TallaTia
                     }
                 }
 
-                // Range checks on day 1..31 and month 1..12. int.Parse is outside any try, so
-                // non-digits throw even when txt032 was already added.
-                if ((int.Parse(thisLoan.date_for_disbursement.Substring(0, 2).ToString()) < 1)
-                    || (int.Parse(thisLoan.date_for_disbursement.Substring(0, 2).ToString()) > 31)
-                    || (int.Parse(thisLoan.date_for_disbursement.Substring(2, 2).ToString()) < 1)
-                    || (int.Parse(thisLoan.date_for_disbursement.Substring(2, 2).ToString()) > 12))
+                // Range checks on day 1..31 and month 1..12. Non-digits give the same code.
+                try
+                {
+                    if ((int.Parse(thisLoan.date_for_disbursement.Substring(0, 2).ToString()) < 1)
+                        || (int.Parse(thisLoan.date_for_disbursement.Substring(0, 2).ToString()) > 31)
+                        || (int.Parse(thisLoan.date_for_disbursement.Substring(2, 2).ToString()) < 1)
+                        || (int.Parse(thisLoan.date_for_disbursement.Substring(2, 2).ToString()) > 12))
+                    {
+                        thisLoan.Status = 9;
+                        thisLoan.CalculationComments = thisLoan.CalculationComments + Environment.NewLine
+                            + ">txt035>";//"Error: The variables: date_for_disbursement is wrong. 
+                    }
+                }
+                catch
                 {
                     thisLoan.Status = 9;
                     thisLoan.CalculationComments = thisLoan.CalculationComments + Environment.NewLine
-                        + ">txt035>";//"Error: The variables: date_for_disbursement is wrong. 
+                        + ">txt035>";
                 }
                 if ((thisLoan.Future_change_new_interest_rate > 0)
                        && (thisLoan.Future_change_new_interest_rate != 999999999))

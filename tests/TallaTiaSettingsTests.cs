@@ -77,6 +77,16 @@ namespace Tests
                 product = TallaTiaProducts.AllLoanProductsList.Single();
                 Assert.Equal(90, product.productNumber_of_days_between_Instalments);
                 Assert.Equal(1, product.productToBePaiedEveryIndex);
+
+                // A product that lacks an element is left out; the one after it still loads.
+                XElement file = XElement.Load(TallaTiaParameters.currentParameters.ProductFile);
+                XElement broken = new XElement(file.Elements().First());
+                broken.Element("productStatusIndex").Remove();
+                file.AddFirst(broken);
+                file.Save(TallaTiaParameters.currentParameters.ProductFile);
+                TallaTiaProducts.getProducts();
+                Assert.Single(TallaTiaProducts.AllLoanProductsList);
+                Assert.Single(TallaTiaProducts.LoanProductsList);
             }
         }
 

@@ -417,8 +417,8 @@ namespace TallaTia
         /// <summary>
         /// Appends one LoanProduct per child element of the file's root element. Then it sorts by
         /// name, numbers the products, derives the dropdown indexes and splits the lists. Every
-        /// element named below must be present, and the int fields must parse. Otherwise the
-        /// exception ends the whole load: products added so far stay in LoanProductsList, and
+        /// element named below must be present, and the int fields must parse. Otherwise that
+        /// product is logged and left out. A file that is not XML ends the whole load, and
         /// prepareProductLists is skipped.
         /// </summary>
         private static void putProductsFromFileToList(string inputProductFile)
@@ -433,69 +433,79 @@ namespace TallaTia
                     // Create instance of LINQ to Xml
                     foreach (XElement product_packages in XElement.Load(use_packFile).Elements())
                     {
-                        filedata = product_packages.Element("productName").Value;
-                        // The result is discarded. The only effect is that a product without this
-                        // element throws before it is added.
-                        product_packages.Element("productNominal_interest").Value.ToString();
-                        filedata = product_packages.Element("productName").Value
-                        ;
-
-                        // Every loaded product starts with productSeqNo 1, so the numbering loop
-                        // below always replaces it.
-                        LoanProductsList.Add(new LoanProduct
+                        try
                         {
-                            productSeqNo = 1
-                            , productName = filedata.ToString()
-                            , productNumber = product_packages.Element("productNumber").Value.ToString()
-                            , productStatusIndex = int.Parse(product_packages.Element("productStatusIndex").Value.ToString())
-                            , productComments = product_packages.Element("productComments").Value.ToString()
-                            , productType = product_packages.Element("productType").Value.ToString()
-                            , productPayment_in_arrears_or_Prepay = product_packages.Element("productPayment_in_arrears_or_Prepay").Value.ToString()
-                            , productStartFee_To_Be_added_or_SubtractedIndex = int.Parse(product_packages.Element("productStartFee_To_Be_added_or_SubtractedIndex").Value.ToString())
-                            , productAdministration_Fee_Type = product_packages.Element("productAdministration_Fee_Type").Value.ToString()
-                            , productInterestRateMethodIndex = int.Parse(product_packages.Element("productInterestRateMethodIndex").Value.ToString())
-                            , productValidationMethodIndex = int.Parse(product_packages.Element("productValidationMethodIndex").Value.ToString())
-                            , productStatus_if_loan_is_running = product_packages.Element("productStatus_if_loan_is_running").Value.ToString()
-                            , productRowType = product_packages.Element("productRowType").Value.ToString()
-                            , productInternalRateOfReturn_to_be_calculatedIndex = int.Parse(product_packages.Element("productInternalRateOfReturn_to_be_calculatedIndex").Value.ToString())
-                            , productInterest_and_Fee_code = product_packages.Element("productInterest_and_Fee_code").Value.ToString()
-                            , productStart_Calculation_in_Element = product_packages.Element("productStart_Calculation_in_Element").Value.ToString()
-                            , productNumber_of_repayments = product_packages.Element("productNumber_of_repayments").Value.ToString()
-                            , productNumber_of_Instalments = int.Parse(product_packages.Element("productNumber_of_Instalments").Value.ToString())
-                            , productNumber_of_days_between_Instalments = int.Parse(product_packages.Element("productNumber_of_days_between_Instalments").Value.ToString())
-                            , productRepaymentYears = product_packages.Element("productRepaymentYears").Value.ToString()
-                            , productRepaymentMonths = product_packages.Element("productRepaymentMonths").Value.ToString()
-                            , productNumber_of_exempt_from_repayment = int.Parse(product_packages.Element("productNumber_of_exempt_from_repayment").Value.ToString())
-                            , productNumber_of_Instalments_each_year = int.Parse(product_packages.Element("productNumber_of_Instalments_each_year").Value.ToString())
-                            , productNumber_of_capitalizations_each_year = int.Parse(product_packages.Element("productNumber_of_capitalizations_each_year").Value.ToString())
-                            , productCapitalization_At_Due_Date = product_packages.Element("productCapitalization_At_Due_Date").Value.ToString()
-                            , productNominal_interest = product_packages.Element("productNominal_interest").Value.ToString()
-                            , productBalance_according_plan = product_packages.Element("productBalance_according_plan").Value.ToString()
-                            , productCurrent_Balance = product_packages.Element("productCurrent_Balance").Value.ToString()
-                            , productInstalment_on_loan = product_packages.Element("productInstalment_on_loan").Value.ToString()
-                            , productArrangementFee = product_packages.Element("productArrangementFee").Value.ToString()
-                            , productPeriodic_Administration_Fee = product_packages.Element("productPeriodic_Administration_Fee").Value.ToString()
-                            , productInstalment_Fee = product_packages.Element("productInstalment_Fee").Value.ToString()
-                            , productRoundOff_DailyIndex = int.Parse(product_packages.Element("productRoundOff_DailyIndex").Value.ToString())
-                            , productRoundOff_at_CapitalizationIndex = int.Parse(product_packages.Element("productRoundOff_at_CapitalizationIndex").Value.ToString())
-                            , productPercent_Last_InstalmentIndex = int.Parse(product_packages.Element("productPercent_Last_InstalmentIndex").Value.ToString())
+                            filedata = product_packages.Element("productName").Value;
+                            // The result is discarded. The only effect is that a product without this
+                            // element throws before it is added.
+                            product_packages.Element("productNominal_interest").Value.ToString();
+                            filedata = product_packages.Element("productName").Value
+                            ;
+
+                            // Every loaded product starts with productSeqNo 1, so the numbering loop
+                            // below always replaces it.
+                            LoanProductsList.Add(new LoanProduct
+                            {
+                                productSeqNo = 1
+                                , productName = filedata.ToString()
+                                , productNumber = product_packages.Element("productNumber").Value.ToString()
+                                , productStatusIndex = int.Parse(product_packages.Element("productStatusIndex").Value.ToString())
+                                , productComments = product_packages.Element("productComments").Value.ToString()
+                                , productType = product_packages.Element("productType").Value.ToString()
+                                , productPayment_in_arrears_or_Prepay = product_packages.Element("productPayment_in_arrears_or_Prepay").Value.ToString()
+                                , productStartFee_To_Be_added_or_SubtractedIndex = int.Parse(product_packages.Element("productStartFee_To_Be_added_or_SubtractedIndex").Value.ToString())
+                                , productAdministration_Fee_Type = product_packages.Element("productAdministration_Fee_Type").Value.ToString()
+                                , productInterestRateMethodIndex = int.Parse(product_packages.Element("productInterestRateMethodIndex").Value.ToString())
+                                , productValidationMethodIndex = int.Parse(product_packages.Element("productValidationMethodIndex").Value.ToString())
+                                , productStatus_if_loan_is_running = product_packages.Element("productStatus_if_loan_is_running").Value.ToString()
+                                , productRowType = product_packages.Element("productRowType").Value.ToString()
+                                , productInternalRateOfReturn_to_be_calculatedIndex = int.Parse(product_packages.Element("productInternalRateOfReturn_to_be_calculatedIndex").Value.ToString())
+                                , productInterest_and_Fee_code = product_packages.Element("productInterest_and_Fee_code").Value.ToString()
+                                , productStart_Calculation_in_Element = product_packages.Element("productStart_Calculation_in_Element").Value.ToString()
+                                , productNumber_of_repayments = product_packages.Element("productNumber_of_repayments").Value.ToString()
+                                , productNumber_of_Instalments = int.Parse(product_packages.Element("productNumber_of_Instalments").Value.ToString())
+                                , productNumber_of_days_between_Instalments = int.Parse(product_packages.Element("productNumber_of_days_between_Instalments").Value.ToString())
+                                , productRepaymentYears = product_packages.Element("productRepaymentYears").Value.ToString()
+                                , productRepaymentMonths = product_packages.Element("productRepaymentMonths").Value.ToString()
+                                , productNumber_of_exempt_from_repayment = int.Parse(product_packages.Element("productNumber_of_exempt_from_repayment").Value.ToString())
+                                , productNumber_of_Instalments_each_year = int.Parse(product_packages.Element("productNumber_of_Instalments_each_year").Value.ToString())
+                                , productNumber_of_capitalizations_each_year = int.Parse(product_packages.Element("productNumber_of_capitalizations_each_year").Value.ToString())
+                                , productCapitalization_At_Due_Date = product_packages.Element("productCapitalization_At_Due_Date").Value.ToString()
+                                , productNominal_interest = product_packages.Element("productNominal_interest").Value.ToString()
+                                , productBalance_according_plan = product_packages.Element("productBalance_according_plan").Value.ToString()
+                                , productCurrent_Balance = product_packages.Element("productCurrent_Balance").Value.ToString()
+                                , productInstalment_on_loan = product_packages.Element("productInstalment_on_loan").Value.ToString()
+                                , productArrangementFee = product_packages.Element("productArrangementFee").Value.ToString()
+                                , productPeriodic_Administration_Fee = product_packages.Element("productPeriodic_Administration_Fee").Value.ToString()
+                                , productInstalment_Fee = product_packages.Element("productInstalment_Fee").Value.ToString()
+                                , productRoundOff_DailyIndex = int.Parse(product_packages.Element("productRoundOff_DailyIndex").Value.ToString())
+                                , productRoundOff_at_CapitalizationIndex = int.Parse(product_packages.Element("productRoundOff_at_CapitalizationIndex").Value.ToString())
+                                , productPercent_Last_InstalmentIndex = int.Parse(product_packages.Element("productPercent_Last_InstalmentIndex").Value.ToString())
 
 
-                            , productFuture_change_obsDate = product_packages.Element("productFuture_change_obsDate").Value.ToString()
-                            , productFuture_change_number_of_instalment_changes = product_packages.Element("productFuture_change_number_of_instalment_changes").Value.ToString()
-                            , productFuture_change_instalment_change_interval = product_packages.Element("productFuture_change_instalment_change_interval").Value.ToString()
-                            , productFuture_change_instalment_change_percent = product_packages.Element("productFuture_change_instalment_change_percent").Value.ToString()
-                            , productFuture_change_instalment_change_amount = product_packages.Element("productFuture_change_instalment_change_amount").Value.ToString()
-                            , productFuture_change_new_interest_rate_from_date = product_packages.Element("productFuture_change_new_interest_rate_from_date").Value.ToString()
-                            , productFuture_change_new_interest_rate = product_packages.Element("productFuture_change_new_interest_rate").Value.ToString()
-                            , productFuture_change_new_instalment = product_packages.Element("productFuture_change_new_instalment").Value.ToString()
+                                , productFuture_change_obsDate = product_packages.Element("productFuture_change_obsDate").Value.ToString()
+                                , productFuture_change_number_of_instalment_changes = product_packages.Element("productFuture_change_number_of_instalment_changes").Value.ToString()
+                                , productFuture_change_instalment_change_interval = product_packages.Element("productFuture_change_instalment_change_interval").Value.ToString()
+                                , productFuture_change_instalment_change_percent = product_packages.Element("productFuture_change_instalment_change_percent").Value.ToString()
+                                , productFuture_change_instalment_change_amount = product_packages.Element("productFuture_change_instalment_change_amount").Value.ToString()
+                                , productFuture_change_new_interest_rate_from_date = product_packages.Element("productFuture_change_new_interest_rate_from_date").Value.ToString()
+                                , productFuture_change_new_interest_rate = product_packages.Element("productFuture_change_new_interest_rate").Value.ToString()
+                                , productFuture_change_new_instalment = product_packages.Element("productFuture_change_new_instalment").Value.ToString()
 
-                            , productNew_nominal_interest_rate_for_existing_loan = product_packages.Element("productNew_nominal_interest_rate_for_existing_loan").Value.ToString()
-                            , productDate_for_new_interest_rate_on_existing_loan = product_packages.Element("productDate_for_new_interest_rate_on_existing_loan").Value.ToString()
-                            , productRecalculated_instalment_on_existing_loan = product_packages.Element("productRecalculated_instalment_on_existing_loan").Value.ToString()
+                                , productNew_nominal_interest_rate_for_existing_loan = product_packages.Element("productNew_nominal_interest_rate_for_existing_loan").Value.ToString()
+                                , productDate_for_new_interest_rate_on_existing_loan = product_packages.Element("productDate_for_new_interest_rate_on_existing_loan").Value.ToString()
+                                , productRecalculated_instalment_on_existing_loan = product_packages.Element("productRecalculated_instalment_on_existing_loan").Value.ToString()
 
-                            , productShowInSelectList = product_packages.Element("productShowInSelectList").Value.ToString()
-                        });
+                                , productShowInSelectList = product_packages.Element("productShowInSelectList").Value.ToString()
+                            });
+                        }
+                        catch (Exception err)
+                        {
+                            // A product with a missing element or an unreadable number is left
+                            // out, and the others are still sorted, indexed and split.
+                            Log.applogg(LogSeverityLevelKeywords.error
+                                , programName, "putProductsFromFileToList()", err.Message.ToString());
+                        }
 
                     }
 

@@ -15,7 +15,6 @@ namespace TallaTia
         {
             try // 00201
             {
-                textBox_Instalment_on_loan.Text = string.Empty;
                 // The exemption path runs only before the first calculation, with an instalment
                 // above zero and at least one repayment-free period.
                 if ((!firstCalculationDone) && (currentLoan.Instalment_on_loan > 0.0) &&
@@ -151,9 +150,9 @@ namespace TallaTia
                     }
 
                     // Parsed with the culture, so the group separators of an opened loan's "N0"
-                    // instalment pass. An empty field throws; the catch below then logs it, and
-                    // neither the calculation nor the colour reset runs.
-                    if ((double.Parse(textBox_Instalment_on_loan.Text.ToString()) > 0) && (currentLoan.Number_of_repayments > 0))
+                    // instalment pass. An empty field is not parsed, and the calculation then
+                    // reports the missing amounts.
+                    if ((textBox_Instalment_on_loan.Text.ToString() != string.Empty) && (double.Parse(textBox_Instalment_on_loan.Text.ToString()) > 0) && (currentLoan.Number_of_repayments > 0))
                     {
                         textBox_Current_Balance.Text = string.Empty;
                     }
@@ -603,10 +602,9 @@ namespace TallaTia
                         // An empty new instalment defaults to the current instalment.
                         this.textBox_Future_change_new_instalment.Text = this.textBox_Instalment_on_loan.Text.ToString();
                     }
-                    // double.Parse throws on an empty or non-numeric instalment field. The outer
-                    // catch then logs it, after the two buttons above have already been made
-                    // visible.
-                    currentLoan.new_nominal_interest_rate_for_existing_loan = double.Parse(this.textBox_Instalment_on_loan.Text.ToString());
+                    // double.Parse throws on an empty or non-numeric rate field. The outer catch
+                    // then logs it, after the two buttons above have already been made visible.
+                    currentLoan.new_nominal_interest_rate_for_existing_loan = double.Parse(this.textBox_new_nominal_interest_rate_for_existing_loan.Text.ToString());
                 }
 
 

@@ -639,8 +639,8 @@ namespace TallaTia
 
 
         /// <summary>
-        /// The text is not parsed here; any text marks the window changed. The number is parsed
-        /// only by int.Parse in prepareToSave.
+        /// Text that int.Parse rejects is replaced by "-1" on an orange-red background, so
+        /// prepareToSave, which parses it again, can copy every field after it.
         /// </summary>
         private void textBox_LogSeverityGreatherThan_LostFocus(object sender, RoutedEventArgs e)
         {
@@ -648,6 +648,7 @@ namespace TallaTia
             {
                 if (isDataLoaded)
                 {
+                    int.Parse(textBox_LogSeverityGreatherThan.Text.ToString());
                     setReadyToSave();
                     textBox_LogSeverityGreatherThan.Background = new SolidColorBrush(Colors.White);
 
